@@ -13,6 +13,9 @@ namespace Dalvofen.Core
         /// <summary>
         /// 轮毂马达
         /// </summary>
-        Dalvofen_HubMotor
+        Dalvofen_HubMotor,
+        Can,
+        MagicWithoutBattery,
+        MigicMotorG04
     }
 }

@@ -1,6 +1,5 @@
-using Dalvofen.Core.Api;
 using Dalvofen.Core.Attributes;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;

@@ -1,5 +1,4 @@
-using Dalvofen.Core.Api;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;

@@ -1,4 +1,4 @@
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using RestSharp;
 using System;

@@ -1,6 +1,6 @@
 using CommonSerivces;
 using Dalvofen.Core.Attributes;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using RestSharp;
 using System.Net;

@@ -1,4 +1,4 @@
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using SerialPortServiceNameSpace.Models;
 using System;
 using System.Collections.Generic;

@@ -53,13 +53,13 @@ public class ConnectViewModel : ObservableRecipient
                     // States other than the three listed show no message.
                     switch (connectMessage.ConnectedFailedState)
                     {
-                        case ConnectedState.PortNotFound:
+                        case ConnectedState.COM_NOT_FOUND:
                             MessageBoxEx.Show(Application.Current.Resources["PORT_NOT_FOUND"].ToString(), ShowType.Error);
                             break;
-                        case ConnectedState.PortOpenFailed:
+                        case ConnectedState.COM_OPEN_FAILED:
                             MessageBoxEx.Show(Application.Current.Resources["PORT_OPEN_FAILED"].ToString(), ShowType.Error);
                             break;
-                        case ConnectedState.QueryFailed:
+                        case ConnectedState.MOTOR_QUERY_FAILED:
                             MessageBoxEx.Show(Application.Current.Resources["MOTOR_QUERY_FAILED"].ToString(), ShowType.Error);
                             break;
                     }

@@ -61,14 +61,14 @@ namespace Dalvofen.Client.Views
         {
             base.Dispatcher.Invoke(() =>
             {
-                if (arg3 == Core.Models.UpdateState.Update)
+                if (arg3 == Core.Models.UpdateState.Updating)
                 {
                     UpdatingView.Visibility = Visibility.Visible;
                     BeforeUpdateView.Visibility = Visibility.Hidden;
                     WaitForUpdatingView.Visibility = Visibility.Hidden;
                     progress.Value = (double)arg1 / arg2 * 100;
                 }
-                if (arg3 == Core.Models.UpdateState.Succeed)
+                if (arg3 == Core.Models.UpdateState.UpdateCompleted)
                 {
                     UpdatingView.Visibility = Visibility.Hidden;
                     SerialPortService.Functions.UpdateEvent -= Functions_UpdateEvent1;
@@ -81,11 +81,11 @@ namespace Dalvofen.Client.Views
         {
             if (back)
             {
-                tran.TransitionMode = TransitionMode.RightToLeft;
+                tran.TransitionMode = TransitionMode.Right2Left;
             }
             else
             {
-                tran.TransitionMode = TransitionMode.LeftToRight;
+                tran.TransitionMode = TransitionMode.Left2Right;
             }
             tran.Visibility = Visibility.Hidden;
             tran.Visibility = Visibility.Visible;

@@ -3,7 +3,7 @@ using CommonSerivces;
 using HandyControl.Controls;
 using HandyControl.Data;
 using Dalvofen.Client.Controls;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using CommonSerivces;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Dalvofen.Client.Controls;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 
 namespace Dalvofen.Client.Views;
 

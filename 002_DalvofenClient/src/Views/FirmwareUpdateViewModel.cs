@@ -3,7 +3,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32;
 using Dalvofen.Client.Controls;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Dalvofen.Core.Models;
 using SerialPortNameSpace.Models;
 using SerialPortServiceNameSpace;
@@ -336,20 +336,20 @@ namespace Dalvofen.Client.Views
 
         private void Functions_UpdateEvent(int currentbag, int bags, UpdateState state)
         {
-            if (state == UpdateState.Wait4Bootloader)
+            if (state == UpdateState.WaitForBoot)
             {
                 BeforeUpdateView = false;
                 WaitForUpdatingView = true;
                 UpdateTip = Application.Current.Resources["WAIT_FOR_BOOT_TIP"].ToString()!;
             }
-            if (state == UpdateState.EnterUpdate)
+            if (state == UpdateState.Updating)
             {
                 UpdateTip = Application.Current.Resources["UPDATING_TIP"].ToString()!;
                 UpdateProgress = (double)(currentbag) / bags * 100;
                 WaitForUpdatingView = false;
                 UpdatingView = true;
             }
-            if (state == UpdateState.Success)
+            if (state == UpdateState.UpdateCompleted)
             {
                 MessageBoxEx.CloseAll();
                 UpdatingView = false;
@@ -373,7 +373,7 @@ namespace Dalvofen.Client.Views
                     });
                 });
             }
-            if (state == UpdateState.Error)
+            if (state == UpdateState.UpdateFailed)
             {
                 SerialPortService.Functions.UpdateEvent -= Functions_UpdateEvent;
                 Application.Current.Dispatcher.Invoke(() =>

@@ -11,7 +11,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Dalvofen.Client.Controls;
 using Dalvofen.Core.Models;
-using Dalvofen.Core.Services;
 using Newtonsoft.Json;
 using SerialPortNameSpace;
 using SerialPortService = SerialPortServiceNameSpace.SerialPortService;

@@ -1,5 +1,4 @@
 using CommonSerivces;
-using Dalvofen.Client.Helpers;
 using Dalvofen.Client.Views.Diagnosis;
 using System.Net.Http;
 using System.Windows;
@@ -10,12 +9,9 @@ using Autofac;
 using System.Windows.Input;
 using Dalvofen.Client.Views.Configuration;
 using Dalvofen.Core;
-using Dalvofen.Client.Services;
 using Newtonsoft.Json;
 using Dalvofen.Client.Controls;
 using Clipboard = System.Windows.Clipboard;
-using ArticleMessageModel = Dalvofen.Core.ArticleMessageModel;
-using Dalvofen.Client.Models;
 
 namespace Dalvofen.Client.Views
 {

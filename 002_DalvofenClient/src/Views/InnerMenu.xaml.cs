@@ -1,11 +1,9 @@
 using CommonSerivces;
 using Dalvofen.Client.Controls;
-using Dalvofen.Client.Services;
 using Dalvofen.Client.Views.Configuration;
 using Dalvofen.Client.Views.Diagnosis;
 using Dalvofen.Core;
 using Dalvofen.Core.Models;
-using Dalvofen.Core.Services;
 using SerialPortNameSpace.Models;
 using SerialPortServiceNameSpace;
 using System;
@@ -164,7 +162,7 @@ namespace Dalvofen.Client.Views
             
             // Both Magic motor types share one view; Standard uses the other. Any other motor type
             // opens nothing once the loading box has closed.
-            if (Global.MotorType == MotorType.MagicWithBattery)
+            if (Global.MotorType == MotorType.Dalvofen_MIGIC)
             {
                 MainWindow.ChangeView(new MigicMotorConfiguration(info));
                 return;
@@ -174,7 +172,7 @@ namespace Dalvofen.Client.Views
                 MainWindow.ChangeView(new MigicMotorConfiguration(info));
                 return;
             }
-            if (Global.MotorType == MotorType.Standard)
+            if (Global.MotorType == MotorType.Dalvofen_Classic)
             {
                 MainWindow.ChangeView(new MotorConfiguration(info));
                 return;

@@ -1,5 +1,5 @@
 using Dalvofen.Client.Controls;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Autofac;
 using Dalvofen.Client.Controls;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 
 namespace Dalvofen.Client.Views
 {

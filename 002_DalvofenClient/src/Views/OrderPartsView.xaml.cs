@@ -14,7 +14,7 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
-using Dalvofen.Core.Global;
+using static Dalvofen.Core.Global;
 
 namespace Dalvofen.Client.Views;
 

@@ -95,7 +95,7 @@ namespace SerialPortServiceNameSpace
         /// <param name="hexStr"></param>
         /// <param name="Flag_Space">是否需要空格</param>
         /// <returns></returns>
-        public static byte[] HexStringToBytes(this string hexStr, bool Flag_Space)
+        public static byte[] HexStringToBytes(this string hexStr, bool Flag_Space = false)
         {
             if (string.IsNullOrEmpty(hexStr)) return new byte[] { };
             //去掉前面的0X

@@ -205,7 +205,7 @@ namespace SerialPortServiceNameSpace
                 {
                     Global.Log.Information($"升级失败，固件校验失败");
                     CancelUpdate();
-                    UpdateEvent?.Invoke(0, 0, UpdateState.Failed);
+                    UpdateEvent?.Invoke(0, 0, UpdateState.UpdateFailed);
                     return;
                 }
             }
@@ -261,7 +261,7 @@ namespace SerialPortServiceNameSpace
             UpdateFile = new UpdateFile(file.ToList());
             UpdateMCFlag = true;
             SerialPortService.SendMessage(new SerialPortMessage(nameof(电机复位指令), MessageDatas.电机复位指令));
-            UpdateEvent?.Invoke(0, 0, UpdateState.Start);
+            UpdateEvent?.Invoke(0, 0, UpdateState.WaitForBoot);
         }
 
         public void CompleteUpdateMC()
@@ -271,7 +271,7 @@ namespace SerialPortServiceNameSpace
             SetPBUTestMode(false);
             SetHMITestMode(false);
             UpdateMCFlag = false;
-            UpdateEvent?.Invoke(0, 0, UpdateState.Complete);
+            UpdateEvent?.Invoke(0, 0, UpdateState.UpdateCompleted);
             ERRORCount = 0;
         }
         
@@ -404,7 +404,7 @@ namespace SerialPortServiceNameSpace
                     Addres_End = (uint)((temp[0] << 24) + (temp[1] << 16) + (temp[2] << 8) + temp[3]);
                 }
             }
-            else if (Global.MotorType == MotorType.Welling)
+            else if (Global.MotorType == MotorType.Dalvofen_HubMotor)
             {
                 if(IsUART)
                 {
@@ -632,7 +632,7 @@ namespace SerialPortServiceNameSpace
             // set is sent twice, and replies are gathered into the detail object by reply
             // handling. Each Standard pass waits 19 × 100 ms, so about 3.8 s in total. Each other
             // pass waits 27 × 100 ms, so about 5.4 s in total.
-            if (Global.MotorType == MotorType.Standard)
+            if (Global.MotorType == MotorType.Dalvofen_Classic)
             {
                 MotorDetailInfo = new MotorDetailInfo();
                 for (int i = 0; i < 2; i++)
@@ -812,7 +812,7 @@ namespace SerialPortServiceNameSpace
             UpdateFile = new UpdateFile(file.ToList());
             UpdatePBUFlag = true;
             SerialPortService.SendMessage(new SerialPortMessage(nameof(按键复位指令), MessageDatas.按键复位指令));
-            UpdateEvent?.Invoke(0, 0, UpdateState.Start);
+            UpdateEvent?.Invoke(0, 0, UpdateState.WaitForBoot);
         }
 
         /// <summary>
@@ -821,7 +821,7 @@ namespace SerialPortServiceNameSpace
         public void CompleteUpdatePBU()
         {
             UpdatePBUFlag = false;
-            UpdateEvent?.Invoke(0, 0, UpdateState.Complete);
+            UpdateEvent?.Invoke(0, 0, UpdateState.UpdateCompleted);
             SetPBUTestMode(false);
             ERRORCount = 0;
             BagRetryTimer.Stop();
@@ -1003,13 +1003,13 @@ namespace SerialPortServiceNameSpace
             UpdateFile = new UpdateFile(file.ToList());
             UpdateBMSFlag = true;
             SerialPortService.SendMessage(new SerialPortMessage(nameof(电池复位指令), MessageDatas.电池复位指令));
-            UpdateEvent?.Invoke(0, 0, UpdateState.Start);
+            UpdateEvent?.Invoke(0, 0, UpdateState.WaitForBoot);
         }
         public void CompleteUpdateBMS()
         {
             SetPBUTestMode(false);
             UpdateBMSFlag = false;
-            UpdateEvent?.Invoke(0, 0, UpdateState.Complete);
+            UpdateEvent?.Invoke(0, 0, UpdateState.UpdateCompleted);
             ERRORCount = 0;
             BagRetryTimer.Stop();
         }
@@ -1111,13 +1111,13 @@ namespace SerialPortServiceNameSpace
             UpdateFile = new UpdateFile(file.ToList());
             UpdateHMIFlag = true;
             SerialPortService.SendMessage(new SerialPortMessage(nameof(HMI复位指令), MessageDatas.HMI复位指令));
-            UpdateEvent?.Invoke(0, 0, UpdateState.Start);
+            UpdateEvent?.Invoke(0, 0, UpdateState.WaitForBoot);
         }
         public void CompleteUpdateHMI()
         {
             SetPBUTestMode(false);
             UpdateHMIFlag = false;
-            UpdateEvent?.Invoke(0, 0, UpdateState.Complete);
+            UpdateEvent?.Invoke(0, 0, UpdateState.UpdateCompleted);
             ERRORCount = 0;
             BagRetryTimer.Stop();
         }
@@ -1149,7 +1149,7 @@ namespace SerialPortServiceNameSpace
             ERRORCount++;
             if (ERRORCount > 10)
             {
-                UpdateEvent?.Invoke(0, 0, UpdateState.Failed);
+                UpdateEvent?.Invoke(0, 0, UpdateState.UpdateFailed);
                 ERRORCount = 0;
                 UpdateBMSFlag = UpdateMCFlag = UpdateHMIFlag = UpdatePBUFlag = false;
                 BagRetryTimer.Stop();

@@ -3,7 +3,6 @@ using CommunityToolkit.Mvvm.Input;
 using Serilog.Filters;
 using SerialPortServiceNameSpace;
 using SerialPortServiceNameSpace.Models;
-using SerialPortServiceNameSpace.Models.BMSUpgrade;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

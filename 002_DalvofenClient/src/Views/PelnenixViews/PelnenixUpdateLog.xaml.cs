@@ -3,7 +3,6 @@ using CommonService;
 using Dalvofen.Client.Controls;
 using Dalvofen.Core.Attributes;
 using Dalvofen.Core.Models;
-using Dalvofen.Core.Models.STS;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
