@@ -7,7 +7,7 @@ namespace Dalvofen.Client.Controls
     {
         public MotorDiagnosisTip()
         {
-            // This only loads the XAML, which holds an empty Grid.
+            // This only loads the XAML: the preparation tip shown before the motor test.
             InitializeComponent();
         }
     }

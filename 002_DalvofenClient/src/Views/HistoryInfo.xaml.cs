@@ -42,7 +42,15 @@ namespace Dalvofen.Client.Views
         /// <param name="e"></param>
         private async void Upload_Click(object sender, MouseButtonEventArgs e)
         {
-            var vm = DataContext as HistoryInfoViewModel;
+            await UploadAttachment((DataContext as HistoryInfoViewModel).Attachments);
+        }
+
+        /// <summary>
+        /// Picks one file, uploads it and adds it to attachments. HistoryInfoWithoutConnect uploads
+        /// its attachments the same way.
+        /// </summary>
+        internal static async Task UploadAttachment(System.Collections.Generic.ICollection<AttachmentInfo> attachments)
+        {
             OpenFileDialog dialog = new OpenFileDialog();
             dialog.Filter = "Attachments|*.jpg;*.jpeg;*.png;*.gif;*.bmp;*.xls;*.xlsx;*.pdf;*.doc;*.docx;*.ppt;*.pptx";
             dialog.Multiselect = false;
@@ -86,7 +94,7 @@ namespace Dalvofen.Client.Views
                 MessageBoxEx.CloseAll();
                 // This runs after the await, back on the UI thread, which the bound Attachments
                 // collection needs.
-                vm.Attachments.Add(attachment);
+                attachments.Add(attachment);
             }
         }
 
