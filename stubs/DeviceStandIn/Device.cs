@@ -66,6 +66,8 @@ namespace DeviceStandIn
             port = new SerialPort(portName, 115200);
             port.DataReceived += (s, e) => Receive();
             port.Open();
+            // Bytes a former user of this end left unread are not frames for this bike.
+            port.DiscardInBuffer();
             streamTimer = new Timer(_ => Stream(), null, 100, 100);
         }
 

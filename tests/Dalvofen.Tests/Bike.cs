@@ -6,6 +6,9 @@ using DeviceStandIn;
 using SerialPortServiceNameSpace;
 using Xunit;
 
+// The serial timings are short; tests running beside each other on two cores could miss them.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Dalvofen.Tests
 {
     /// <summary>A socat pty pair: the program's end A and the device stand-in's end B.</summary>

@@ -25,7 +25,9 @@ namespace Dalvofen.Tests
 
             var service = new SerialPortService { PortName = pair.Folder + "/missing" };
             Assert.Equal(ConnectedState.COM_NOT_FOUND, (await service.Connect()).ConnectedFailedState);
-            service.PortName = pair.A;
+            // A pair of its own, with nothing on its other end.
+            using var lonely = new SerialPair();
+            service.PortName = lonely.A;
             var silent = await service.Connect();
             Assert.False(silent.OpenSuccess);
             Assert.Equal(ConnectedState.MOTOR_QUERY_FAILED, silent.ConnectedFailedState);
@@ -220,10 +222,10 @@ namespace Dalvofen.Tests
         public async Task KeyPresses_AreRaisedInTestMode()
         {
             using var bike = new Bike(pair);
-            var keys = new List<byte>();
-            bike.Functions.KeyDownEvent += keys.Add;
+            var keys = new System.Collections.Concurrent.ConcurrentQueue<byte>();
+            bike.Functions.KeyDownEvent += keys.Enqueue;
             bike.Functions.SetPBUTestMode(true);
-            await Task.Delay(500);
+            for (int i = 0; i < 30 && keys.Distinct().Count() < 2; i++) await Task.Delay(100);
             bike.Functions.SetPBUTestMode(false);
             Assert.Contains((byte)1, keys);
             Assert.Contains((byte)2, keys);
