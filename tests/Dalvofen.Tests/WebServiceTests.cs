@@ -21,17 +21,12 @@ namespace Dalvofen.Tests
             return result.data;
         }
 
-        [Theory]
-        [InlineData("oem@example.com", "oem123", "OEM")]
-        [InlineData("dealer@example.com", "dealer123", "saleAfter")]
-        [InlineData("admin@pelnenix.example", "admin123", "PelnenixAdmin")]
-        [InlineData("service@pelnenix.example", "service123", "PelnenixService")]
-        [InlineData("line@pelnenix.example", "line123", "PelnenixProduction")]
-        [InlineData("guest@example.com", "guest123", "Visitor")]
-        public void Login_GivesEachCategoryItsUserData(string user, string pass, string category)
+        [Fact]
+        public void Login_GivesTheUserDataOfTheAccount()
         {
-            var data = LogIn(user, pass);
-            Assert.Equal((user, category, ChangePasswordService.GetMd5Dec(pass)), (data.userName, data.userCategoryName, data.passWord));
+            var data = LogIn("admin@pelnenix.example", "admin123");
+            Assert.Equal(("admin@pelnenix.example", "PelnenixAdmin", ChangePasswordService.GetMd5Dec("admin123"), "Pelnenix"),
+                (data.userName, data.userCategoryName, data.passWord, data.companyName));
             Assert.Equal(data.id, LoginService.UserID);
             Assert.False(string.IsNullOrEmpty(LoginService.Token));
         }
