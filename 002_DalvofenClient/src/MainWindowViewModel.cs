@@ -134,7 +134,16 @@ namespace Dalvofen.Client
             {
                 UserType = m.Value;
             });
+            displayTimer.Elapsed += Timer_Elapsed;
         }
+
+        /// <summary>
+        /// While the display is simulated, the display's status goes to the button unit every
+        /// second, as a display would send it.
+        /// </summary>
+        readonly System.Timers.Timer displayTimer = new System.Timers.Timer(1000);
+
+        public void SimulateDisplay(bool on) => displayTimer.Enabled = on;
 
         private async void Timer_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {

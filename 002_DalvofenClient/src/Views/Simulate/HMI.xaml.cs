@@ -9,7 +9,8 @@ namespace Dalvofen.Client.Views.Simulate
 {
     /// <summary>
     /// Plays the display: sends the assist mode and light the technician picks as the display
-    /// would, and shows the running info the motor streams back.
+    /// would, the display's status every second (MainWindowViewModel), and shows the running info
+    /// the motor streams back.
     /// </summary>
     public partial class HMI : UserControl
     {
@@ -22,11 +23,13 @@ namespace Dalvofen.Client.Views.Simulate
             {
                 SerialPortService.Functions.MotorRunningInfoEvent = info => Dispatcher.BeginInvoke(new Action(() => display.DataContext = info));
                 SerialPortService.Functions.SetMotorRunningMode(1);
+                App.IOC.Resolve<MainWindowViewModel>().SimulateDisplay(true);
             };
             Unloaded += (s, e) =>
             {
                 SerialPortService.Functions.MotorRunningInfoEvent = null;
                 SerialPortService.Functions.SetMotorRunningMode(0);
+                App.IOC.Resolve<MainWindowViewModel>().SimulateDisplay(false);
             };
         }
 
