@@ -16,9 +16,6 @@ namespace HandyControl.Data
     {
         Right2Left,
         Left2Right,
-        Bottom2Top,
-        Top2Bottom,
-        Fade,
     }
 
     public class FunctionEventArgs<T> : RoutedEventArgs

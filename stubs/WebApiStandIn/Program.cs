@@ -50,7 +50,6 @@ var outbox = new Dictionary<string, string>();
 var updateLog = new List<(Guid company, JsonNode entry)>();
 var reports = new List<JsonObject>();
 var feedback = new List<JsonObject>();
-var complaints = new List<JsonObject>();
 var bikeModels = new List<JsonObject>();
 var productionLogs = new List<JsonObject>();
 
@@ -287,7 +286,6 @@ app.MapPost("/api/complaints", async (HttpRequest request) =>
     lock (gate)
     {
         if (!reports.Any(r => Str(r, "id") == reportId)) return notFound("report not found");
-        complaints.Add(body);
         feedback.Add(new JsonObject
         {
             ["id"] = Guid.NewGuid().ToString(), ["oemErrorReportId"] = reportId, ["state"] = 2,

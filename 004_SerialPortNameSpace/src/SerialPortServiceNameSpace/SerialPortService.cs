@@ -83,8 +83,9 @@ namespace SerialPortServiceNameSpace
         public async Task<ConnectMessage> Connect()
         {
             Close();
-            var names = string.IsNullOrEmpty(PortName) ? SerialPort.GetPortNames() : new[] { PortName };
-            names = names.Where(n => SerialPort.GetPortNames().Contains(n) || File.Exists(n)).ToArray();
+            var present = SerialPort.GetPortNames();
+            var names = string.IsNullOrEmpty(PortName) ? present : new[] { PortName };
+            names = names.Where(n => present.Contains(n) || File.Exists(n)).ToArray();
             if (names.Length == 0)
                 return new ConnectMessage(false, ConnectedState.COM_NOT_FOUND);
             bool opened = false;
@@ -204,9 +205,12 @@ namespace SerialPortServiceNameSpace
         static string Text(byte[] d, int start, int count) =>
             d.Skip(start).Take(count).ToArray().BytesToStrWithPoint();
 
-        static int U16(byte[] d, int i) => d[i] | d[i + 1] << 8;
+        static int U16(byte[] d, int i) => d.Skip(i).Take(2).BytesToInt();
 
         static string Hex(byte[] d) => d.BytesToHex();
+
+        /// <summary>A block kept as read, as one hex entry.</summary>
+        static Dictionary<string, string> Raw(byte[] d) => new Dictionary<string, string> { ["数据"] = Hex(d) };
 
         void Handle(byte[] frame)
         {
@@ -356,7 +360,7 @@ namespace SerialPortServiceNameSpace
                     var h2 = detail.runningHistoryTwo;
                     h2.MCU故障次数 = c[19]; h2.踏频故障次数 = c[20]; h2.指拨故障次数 = c[21]; h2.MOS短路次数 = c[22];
                     h2.电压异常次数 = c[23]; h2.电路异常次数 = c[24]; h2.TE_MCU异常次数 = c[25]; h2.TE电路异常次数 = c[26];
-                    welling["历史信息"] = new Dictionary<string, string> { ["数据"] = Hex(d) };
+                    welling["历史信息"] = Raw(d);
                     break;
                 case 0x1F:
                     var p = detail.productionInformation;
@@ -404,24 +408,24 @@ namespace SerialPortServiceNameSpace
                     else
                     {
                         f.MigicMotorInfo = new MigicMotorInfo(d.ToList());
-                        welling["整车信息"] = new Dictionary<string, string> { ["数据"] = Hex(d) };
+                        welling["整车信息"] = Raw(d);
                     }
                     break;
                 case 0x3A:
                     Part(welling, "马达信息")["马达参数"] = Hex(d);
                     break;
                 case 0x3E:
-                    welling["控制器参数"] = new Dictionary<string, string> { ["数据"] = Hex(d) };
+                    welling["控制器参数"] = Raw(d);
                     break;
                 case 0x40:
-                    welling["传感器参数"] = new Dictionary<string, string> { ["数据"] = Hex(d) };
+                    welling["传感器参数"] = Raw(d);
                     break;
                 case 0x43:
                     Part(welling, "助力参数")[$"{d[0]}/{d[2]}"] = Hex(d.Skip(4).ToArray());
                     break;
                 case 0x45:
                     if (title == nameof(MessageDatas.查询MIGIC调试参数))
-                        welling["调试参数"] = new Dictionary<string, string> { ["数据"] = Hex(d) };
+                        welling["调试参数"] = Raw(d);
                     else
                         f.IsMomentOn = d[0] != 0;
                     break;
