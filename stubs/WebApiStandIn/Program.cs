@@ -242,6 +242,7 @@ app.MapPost("/api/oemErrorReports", async (HttpRequest request) =>
     var report = (await Body(request)).AsObject();
     var id = Guid.NewGuid();
     report["id"] = id.ToString();
+    report["addTime"] = DateTime.Now;
     report["addUserId"] ??= caller.Id.ToString();
     report["errorReportSn"] ??= $"R{DateTime.Now:yyyyMMddHHmmss}{reports.Count:D3}";
     lock (gate)

@@ -46,6 +46,10 @@ namespace Dalvofen.Tests
             Assert.Equal(("DV-HMI1", "HSN20240004", "V4.0.2"), (hmi.Model, hmi.SN, hmi.FW));
             var battery = await bike.Functions.GetBSMInfo();
             Assert.Equal(("DV-B500", "BSN20240002", "V2.0.1"), (battery.Model, battery.SN, battery.FW));
+            // A MIGIC motor answers the label query with its vehicle info: the SN stays the 0x1F one.
+            bike.Dispose();
+            using var migic = new Bike(pair, "migic");
+            Assert.Equal("MSN20240001", (await migic.Functions.GetMotorInfo()).SN);
         }
 
         [Theory]

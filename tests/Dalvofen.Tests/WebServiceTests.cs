@@ -126,7 +126,7 @@ namespace Dalvofen.Tests
             Assert.True(service.SendReport(new MotorErrorReq { addUserId = user.id.ToString(), model = "DV-C100", motorSn = sn, errorData = "10F0", notes = "noise" }).success);
             var page = service.QueryReports(user.id.ToString(), 1).data;
             var report = page.list.First();
-            Assert.Equal((sn, "noise"), (report.motorSn, report.notes));
+            Assert.Equal((sn, "noise", DateTime.Today), (report.motorSn, report.notes, report.addTime.Date));
             Assert.True(page.total >= 1);
             var feedback = service.QueryFeedback(report.id).data;
             Assert.Contains(sn, feedback.Single().oemFeedback);

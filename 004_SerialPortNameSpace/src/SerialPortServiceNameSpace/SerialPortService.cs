@@ -36,7 +36,7 @@ namespace SerialPortServiceNameSpace
     /// | 15 | 33   | sensor number 1, coefficient 2 |
     /// | 15 | 35   | start value of the three sensors 2 |
     /// | 15 | 2E   | ride history 16: ODO m, ODO s, TRIP m, TRIP s (4 each) |
-    /// | 15 | 3C   | asked as label: the SN label, text. Asked as MIGIC vehicle info: 28 bytes (MigicMotorInfo) |
+    /// | 15 | 3C   | asked as label: the SN label, text (printable ASCII and 0xFF only). Otherwise, or asked as MIGIC vehicle info: 28 bytes (MigicMotorInfo); a MIGIC motor answers the label query so |
     /// | 15 | 3A 3E 40 | MIGIC motor, controller, sensor parameters: raw bytes |
     /// | 15 | 43   | torque number 1, 0, cadence number 1, 0, curve points: raw bytes |
     /// | 15 | 45   | assist on (non-zero) or off 1, further debug bytes; asked as MIGIC debug parameters it is kept raw |
@@ -403,7 +403,7 @@ namespace SerialPortServiceNameSpace
                     { ["ODO里程"] = ch.ODO里程, ["ODO时间"] = ch.ODO时间, ["TRIP里程"] = ch.TRIP里程, ["TRIP时间"] = ch.TRIP时间 };
                     break;
                 case 0x3C:
-                    if (title == nameof(MessageDatas.查询电机标签信息))
+                    if (title == nameof(MessageDatas.查询电机标签信息) && d.All(b => b == 0xFF || b >= 0x20 && b < 0x7F))
                         f.MotorTag = Text(d, 0, d.Length);
                     else
                     {
