@@ -36,8 +36,9 @@ public partial class MotorDiagnosisReportView : UserControl
         date.Text = DateTime.Now.ToString("yyyy-MM-dd");
         // This timestamp is also the default PDF file name.
         Report_Box.Text = DateTime.Now.ToString("yyyyMMddHHmmss");
-        // An empty list also takes this branch, because All is true when there are no items.
-        if (isFault.All(item => item))
+        // No fault at all shows the good panel; an empty list also takes this branch, because All
+        // is true when there are no items.
+        if (isFault.All(item => !item))
         {
             goodPanel.Visibility = Visibility.Visible;
             return;
