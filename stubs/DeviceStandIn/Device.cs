@@ -147,8 +147,8 @@ namespace DeviceStandIn
                 0x53 => Pbu(cmd, d),
                 _ => Hmi(cmd, d),
             };
-            // A write, command or anything unknown is acknowledged with status 0.
-            Reply(unit, cls, cmd, data ?? new byte[] { 0 });
+            // A write or command (class 0x16) or anything unknown is acknowledged with status 0.
+            Reply(unit, cls, cmd, cls == 0x16 ? new byte[] { 0 } : data ?? new byte[] { 0 });
         }
 
         byte[] Identity(string model, string hw, byte unit) =>

@@ -11,13 +11,14 @@ namespace Dalvofen.Tests
     public class CoreTests
     {
         /// <summary>Builds a firmware image the way the validator reads one: a 128-byte header,
-        /// a body and a trailing CRC word whose DES pair stands in the header.</summary>
+        /// a body and a trailing CRC-32 of the body whose DES pair stands in the header.</summary>
         public static byte[] MakeValidImage(int bodyLength)
         {
             var image = new byte[128 + bodyLength];
             new Random(7).NextBytes(image);
             Array.Copy("MODEL-X".Select(c => (byte)c).ToArray(), 0, image, 16, 7);
-            uint crc = BitConverter.ToUInt32(image, image.Length - 4);
+            uint crc = System.IO.Hashing.Crc32.HashToUInt32(image.AsSpan(128, bodyLength - 4));
+            BitConverter.GetBytes(crc).CopyTo(image, image.Length - 4);
             byte[] pair = BitConverter.GetBytes(((ulong)~crc << 32) | crc);
             byte[] z1 = Des(pair, "DESKEY01");
             byte[] z2 = Des(z1, "DESKEY02");
@@ -53,6 +54,9 @@ namespace Dalvofen.Tests
             var body = (byte[])image.Clone();
             body[^1] ^= 0x01;
             Assert.False(BinFileValidator.ValidateBinFile(body));
+            var firmware = (byte[])image.Clone();
+            firmware[200] ^= 0x01;
+            Assert.False(BinFileValidator.ValidateBinFile(firmware));
         }
 
         [Fact]

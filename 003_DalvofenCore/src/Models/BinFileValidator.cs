@@ -86,6 +86,14 @@ namespace Dalvofen.Core.Models
             uint x = BitConverter.ToUInt32(crcBytes);
             Global.Log.Information($"固件CRC32校验码 (x): 0x{x:X8}");
 
+            // 计算帧头与末尾4字节之间固件的CRC32，须与存储值一致
+            uint crc = System.IO.Hashing.Crc32.HashToUInt32(fileBytes.AsSpan(VerificationInfoLength, fileBytes.Length - VerificationInfoLength - 4));
+            if (crc != x)
+            {
+                Global.Log.Information($"固件CRC32校验失败，计算值: 0x{crc:X8}");
+                return false;
+            }
+
             // 计算CRC32的取反: y = ~x
             uint y = ~x;
             Global.Log.Information($"固件CRC32校验码取反 (y): 0x{y:X8}");

@@ -680,7 +680,7 @@ namespace Dalvofen.Core.Models
         {
             get
             {
-                return new byte[] { 0x07, 0x53, 0x16, 0x02, 0x64, 0x00 };
+                return new byte[] { 0x07, 0x53, 0x11, 0x02, 0x64, 0x00 };
             }
         }
         /// <summary>
