@@ -120,14 +120,21 @@ namespace Dalvofen.Tests
             Assert.Equal(UpdateState.UpdateFailed, events.Last().state);
             Assert.Equal(11, events.Count(e => e.state == UpdateState.Updating));
             Assert.False(bike.Functions.UpdateMCFlag);
+            // The given-up update takes the buttons out of test mode: no more key presses come.
+            int keys = 0;
+            bike.Functions.KeyDownEvent += _ => keys++;
+            await Task.Delay(500);
+            Assert.Equal(0, keys);
         }
 
-        [Fact]
-        public async Task LostAcknowledgement_IsRecoveredByTheRetryTimer()
+        [Theory]
+        [InlineData("motor")]
+        [InlineData("battery")]
+        public async Task LostAcknowledgement_IsRecoveredByTheRetryTimer(string unit)
         {
             using var bike = new Bike(pair, boot: "1.0.0", dropAck: 3);
             var file = Plain(128 * 6);
-            var (events, image) = await Run(bike, "motor", bike.Functions.UpdateMC, file);
+            var (events, image) = await Run(bike, unit, unit == "motor" ? bike.Functions.UpdateMC : bike.Functions.UpdateBMS, file);
             Assert.Equal(UpdateState.UpdateCompleted, events.Last().state);
             Assert.Equal(2, events.Count(e => e.state == UpdateState.Updating && e.bag == 3));
             Assert.Equal(file, image);

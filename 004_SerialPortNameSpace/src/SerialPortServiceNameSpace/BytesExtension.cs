@@ -99,7 +99,7 @@ namespace SerialPortServiceNameSpace
         {
             if (string.IsNullOrEmpty(hexStr)) return new byte[] { };
             //去掉前面的0X
-            if (hexStr.StartsWith("0x")) hexStr = hexStr.Remove(0, 2);
+            if (hexStr.StartsWith("0x", StringComparison.OrdinalIgnoreCase)) hexStr = hexStr.Remove(0, 2);
 
             int hexStrLength = hexStr.Length;
             int byteLength = 0;
@@ -288,7 +288,8 @@ namespace SerialPortServiceNameSpace
         /// <returns></returns>
         public static string ByteToTransmissionText(this byte data)
         {
-            // Shifting right by 5 leaves the top three bits, 0–7. For example, 0x40 gives 0b010.
+            // Shifting right by 5 leaves the top three bits, 0–7. For example, 0x40 gives 0b010,
+            // and 0xF0 (no transmission) gives 0b111.
             switch (data >> 5)
             {
                 case 0b001:
@@ -300,7 +301,7 @@ namespace SerialPortServiceNameSpace
                 case 0b100:
                     return "自动模式";
 
-                case 0xF0:
+                case 0xF0 >> 5:
                     return "无变速器";
             }
             return "未知数据" + data.ToString("X2");

@@ -40,14 +40,15 @@ namespace SerialPortServiceNameSpace
             {
                 Global.Log.Error($"超时重传");
                 // Each flag is checked on its own, so the timer resends for every update that is
-                // flagged. No branch here looks at UpdateBMSFlag, so battery packets are resent
-                // only through UpdateFailed.
+                // flagged.
                 if (UpdateMCFlag)
                     SendMCUpdateBag();
                 if(UpdatePBUFlag)
                     SendPBUUpdateBag();
                 if(UpdateHMIFlag)
                     SendHMIUpdateBag();
+                if(UpdateBMSFlag)
+                    SendBMSUpdateBag();
             }
         }
         public UpdateFile UpdateFile;
@@ -1152,6 +1153,8 @@ namespace SerialPortServiceNameSpace
                 UpdateEvent?.Invoke(0, 0, UpdateState.UpdateFailed);
                 ERRORCount = 0;
                 UpdateBMSFlag = UpdateMCFlag = UpdateHMIFlag = UpdatePBUFlag = false;
+                SetPBUTestMode(false);
+                SetHMITestMode(false);
                 BagRetryTimer.Stop();
                 return;
             }
