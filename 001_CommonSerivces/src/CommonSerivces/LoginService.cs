@@ -136,9 +136,15 @@ namespace CommonSerivces
         }
 
 
+        private static System.Timers.Timer refreshTokenTimer;
+
+        /// <summary>
+        /// One timer re-logs the latest user in every hour; a new login disposes the one before.
+        /// </summary>
         public static void StartRefreshTokenTimer(string user,string password)
         {
-            var timer = new System.Timers.Timer();
+            refreshTokenTimer?.Dispose();
+            var timer = refreshTokenTimer = new System.Timers.Timer();
             timer.Interval = 60 * 60 * 1000;
             timer.Elapsed += (s, e) =>
             {

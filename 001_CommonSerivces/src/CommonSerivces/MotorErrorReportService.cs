@@ -18,7 +18,7 @@ namespace CommonSerivces
         {
             try
             {
-                RestClient client = new RestClient();
+                using RestClient client = new RestClient();
                 var request = new RestRequest(Api, Method.Get);
                 //设定服务器的Token
                 request.AddHeader("authorization", "Bearer " + LoginService.Token);
@@ -41,7 +41,7 @@ namespace CommonSerivces
 
         public RootobjectNoMsg<ErrorReportedRoot> QueryReports(string userID, int current)
         {
-            RestClient client = new RestClient();
+            using RestClient client = new RestClient();
             var request = new RestRequest(QueryListAPI + userID, Method.Get);
             //设定服务器的Token
             request.AddHeader("authorization", "Bearer " + LoginService.Token);
@@ -58,7 +58,7 @@ namespace CommonSerivces
 
         public RootobjectNoMsg<List<Oemerrorfeedback>> QueryFeedback(string reportID)
         {
-            RestClient client = new RestClient();
+            using RestClient client = new RestClient();
             var request = new RestRequest(QueryFeedbackAPI + reportID, Method.Get);
             //设定服务器的Token
             request.AddHeader("authorization", "Bearer " + LoginService.Token);
@@ -74,7 +74,7 @@ namespace CommonSerivces
         public RootobjectNoMsg<bool> Complaint(Guid OemErrorReportId, string UserAccount, string ComplaintContent)
         {
 
-            RestClient client = new RestClient();
+            using RestClient client = new RestClient();
             var request = new RestRequest(ComplaintAPI, Method.Get);
             //设定服务器的Token
             request.AddHeader("authorization", "Bearer " + LoginService.Token);

@@ -14,7 +14,7 @@ namespace CommonSerivces
             //拼接参数
             try
             {
-                RestClient client = new RestClient();
+                using RestClient client = new RestClient();
                 var request = new RestRequest(QueryAPI + model + "/" + sn, Method.Get);
                 //设定服务器的Token
                 request.AddHeader("authorization", "Bearer " + LoginService.Token);

@@ -25,6 +25,7 @@ namespace CommonSerivces
             }
             catch (Exception ex)
             {
+                Log.Error(ex.ToString());
                 return null;
             }
         }
