@@ -15,7 +15,7 @@ namespace Dalvofen.Client.Controls
                         return;
                     }
 
-                    if (Application.Current.FindResource(e.NewValue) == null)
+                    if (Application.Current.TryFindResource(e.NewValue) == null)
                     {
                         return;
                     }

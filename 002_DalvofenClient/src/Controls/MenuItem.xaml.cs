@@ -97,9 +97,9 @@ namespace Dalvofen.Client.Controls
             // saturation.
             RgbToHls(PrimaryColor.R, PrimaryColor.G, PrimaryColor.B, out var H, out var S, out var L);
 
-            // c1 raises lightness by half for the gradient start, and c2 rebuilds the primary
-            // colour itself.
-            var c1 = HlsToRgb(H, S * 1.5, L);
+            // c1 raises lightness by half, up to full lightness, for the gradient start, and c2
+            // rebuilds the primary colour itself.
+            var c1 = HlsToRgb(H, Math.Min(S * 1.5, 1), L);
             var c2 = HlsToRgb(H, S * 1.0, L);
 
             // Children[5] and [6] must remain the g1 and g2 ColorAnimations in the "enter"

@@ -45,8 +45,9 @@ namespace Dalvofen.Client.Controls
                 Success.Invoke();
             }
 
-            // Also re-enables the main window if a ShowAsync box had disabled it.
-            CloseAll();
+            // Also re-enables the main window, unless Success opened another box (such as a
+            // ShowAsync progress box) that stays until its own work closes it.
+            if (_instance == m) CloseAll();
         }
 
 

@@ -9,7 +9,7 @@ namespace Dalvofen.Client.Converters
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            if (value.ToString() == parameter.ToString())
+            if (value?.ToString() == parameter?.ToString())
             {
                 return Visibility.Visible;
             }

@@ -74,10 +74,11 @@ namespace Dalvofen.Client.Views
             configGroup1.Add(Convert.ToByte(getConfigValue(text, "尾灯电压")));
             result.MotorUserInfoTwo = new MotorUserInfoTwo(configGroup1);
 
-            // The dot skips one separator character. The rest of the line splits on "-", so
+            // The dot skips one separator character. The rest of the line, without its line
+            // break ("\r\n" or "\n"), splits on "-", so
             // "A12-B7" gives CustomerID "A12" and BikeID "B7". A value without "-" throws on
             // temp[1]. Without the line, both stay null.
-            var match = Regex.Match(text, @"软件属性.(.*)");
+            var match = Regex.Match(text, @"软件属性.([^\r\n]*)");
             if (match.Success)
             {
                 var temp = match.Groups[1].Value.Split("-");
@@ -86,7 +87,7 @@ namespace Dalvofen.Client.Views
 
             }
 
-            match = Regex.Match(text, @"型号.(.*)");
+            match = Regex.Match(text, @"型号.([^\r\n]*)");
             if (match.Success)
             {
                 result.Model = match.Groups[1].Value;

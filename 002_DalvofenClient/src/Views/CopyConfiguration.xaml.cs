@@ -100,18 +100,18 @@ namespace Dalvofen.Client.Views
                 return;
             }
             MessageBoxEx.ShowAsync(Application.Current.Resources["LOADING"].ToString());
-            var client = new HttpClient();
-            var response = await client.GetAsync("https://api.vendor-service.example:924/api/queryconfig?sn=" + sn_box.Text);
-            if (response.StatusCode == HttpStatusCode.NotFound)
-            {
-                
-                MessageBoxEx.Show(Application.Current.Resources["CONFIGURATION_FILE_NOT_FOUND"].ToString(), ShowType.Error);
-                return;
-            }
-            MessageBoxEx.CloseAll();
-            string data = (JObject.Parse(await response.Content.ReadAsStringAsync())["configstr"])?.ToString() ?? "Data Error";
             try
             {
+                using var client = new HttpClient();
+                var response = await client.GetAsync("https://api.vendor-service.example:924/api/queryconfig?sn=" + sn_box.Text);
+                if (response.StatusCode == HttpStatusCode.NotFound)
+                {
+                
+                    MessageBoxEx.Show(Application.Current.Resources["CONFIGURATION_FILE_NOT_FOUND"].ToString(), ShowType.Error);
+                    return;
+                }
+                MessageBoxEx.CloseAll();
+                string data = (JObject.Parse(await response.Content.ReadAsStringAsync())["configstr"])?.ToString() ?? "Data Error";
                 info = ConfigurationCopyModel.Generate(data);
             }
             catch (Exception)

@@ -72,20 +72,20 @@ namespace Dalvofen.Client.Views
             //查询
 
             MessageBoxEx.ShowAsync(Application.Current.Resources["LOADING"].ToString());
-            var httpClient = new HttpClient() { DefaultRequestHeaders = { { "authorization", $"Bearer {LoginService.Token}" } } };
-            var response = await httpClient.GetAsync($"http://webapi.example/api/firTest/motorConfigFile/{sn_box.Text}");
-            if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
-            {
-                MessageBoxEx.Show((Application.Current.Resources["CONFIGURATION_FILE_NOT_FOUND"]).ToString(), ShowType.Error);
-                return;
-            }
-            MessageBoxEx.CloseAll();
             try
             {
+                using var httpClient = new HttpClient() { DefaultRequestHeaders = { { "authorization", $"Bearer {LoginService.Token}" } } };
+                var response = await httpClient.GetAsync($"http://webapi.example/api/firTest/motorConfigFile/{sn_box.Text}");
+                if (response.StatusCode == System.Net.HttpStatusCode.NotFound)
+                {
+                    MessageBoxEx.Show((Application.Current.Resources["CONFIGURATION_FILE_NOT_FOUND"]).ToString(), ShowType.Error);
+                    return;
+                }
+                MessageBoxEx.CloseAll();
                 var url = JsonConvert.DeserializeObject<Rootobject>(await response.Content.ReadAsStringAsync())?.data;
 
                 // 2. 发送 HTTP GET 请求以获取文本文件内容
-                HttpClient client = new HttpClient();
+                using HttpClient client = new HttpClient();
                 byte[] fileBytes = await client.GetByteArrayAsync(url.reserveOne);
 
                 // 将 byte[] 转换为 UTF-8 编码的 C# 字符串
@@ -186,7 +186,7 @@ namespace Dalvofen.Client.Views
             if (writeRes.All(item => item))
             {
                 //成功
-                SetStep(step2);
+                SetStep(step3);
 
                 MessageBoxEx.Show((Application.Current.Resources["CHANGE_SUCCESS"]).ToString(), ShowType.Success);
                 MainWindow.Back();

@@ -306,9 +306,20 @@ namespace Dalvofen.Client.Views
             }
             ShowView++;
             MessageBoxEx.ShowAsync(Application.Current.Resources["DOWNLOAD_FIRMWARE"].ToString()!);
-            HttpClient client = new HttpClient();
-            byte[] data = await client.GetByteArrayAsync(url);
-            file = data;
+            try
+            {
+                using HttpClient client = new HttpClient();
+                byte[] data = await client.GetByteArrayAsync(url);
+                file = data;
+            }
+            catch (Exception e)
+            {
+                // The view steps back to the list it came from; Show closes the download box.
+                Log.Error(e.ToString());
+                ShowView--;
+                MessageBoxEx.Show(Application.Current.Resources["LOGIN_CONNECT_ERROR"].ToString()!, ShowType.Error);
+                return;
+            }
             await Task.Delay(500);
             MessageBoxEx.CloseAll();
             ShowView++;
@@ -435,7 +446,7 @@ namespace Dalvofen.Client.Views
                 QueryBetaFirmwareService queryBetaFirmwareService = new QueryBetaFirmwareService();
                 return queryBetaFirmwareService.Query(Model, BetaUpdateCode);
             });
-            if (data == null)
+            if (data?.data == null)
             {
                 MessageBoxEx.Show(Application.Current.Resources["NO_FIRMWARE_FOUND"].ToString()!, ShowType.Error);
                 return;
@@ -447,10 +458,14 @@ namespace Dalvofen.Client.Views
                     //没有找到固件
                     MessageBoxEx.Show(Application.Current.Resources["NO_FIRMWARE_FOUND"].ToString()!, ShowType.Error);
                 }
-                if (data.data.errormessage.Contains("expired"))
+                else if (data.data.errormessage.Contains("expired"))
                 {
                     //邀请码已过期
                     MessageBoxEx.Show(Application.Current.Resources["INVITATION_CODE_EXPIRED"].ToString()!, ShowType.Error);
+                }
+                else
+                {
+                    MessageBoxEx.Show(data.data.errormessage, ShowType.Error);
                 }
                 return;
             }

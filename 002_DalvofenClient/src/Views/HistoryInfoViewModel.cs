@@ -119,7 +119,7 @@ public class HistoryInfoViewModel : ObservableRecipient
         6 => "控制器故障",
         7 => "配件故障",
         8 => "显示故障",
-        9 => "码表故障",
+        9 => "电池故障",
         10 => "其他故障",
         _ => "UnKnowError"
     };

@@ -32,7 +32,7 @@ namespace Dalvofen.Client.Views
 				 Process.Start(info).WaitForExitAsync();
 				// Shown only after setup exits. The main window is then brought back in front of
 				// the installer.
-				MessageBoxEx.Show("Success", ShowType.Error);
+				MessageBoxEx.Show("Success", ShowType.Success);
 				Application.Current.MainWindow.Activate();
 			}
 			catch (Exception)

@@ -240,7 +240,7 @@ public class LoginViewModel : ObservableRecipient
             Loading = true;
 
             // Any unsuccessful result is reported with the INVAILD_VERIFY_CODE message.
-            var rootObj = (RootObject<object>)new ChangePasswordService().FindChangeMyPassword(VerifyCode, RegisterMail, pass);
+            var rootObj = await Task.Run(() => (RootObject<object>)new ChangePasswordService().FindChangeMyPassword(VerifyCode, RegisterMail, pass));
             if (rootObj.success == true)
             {
                 LoginView.SetMessage("CHANGE_SUCCESS", MessageType.ResetPassword, true);

@@ -163,7 +163,7 @@ public class OrderPartsViewModel : ObservableRecipient
         }
         MessageBoxEx.CloseAll();
 
-        var client = new HttpClient
+        using var client = new HttpClient
         {
             DefaultRequestHeaders =
             {
@@ -189,7 +189,7 @@ public class OrderPartsViewModel : ObservableRecipient
             // Stays empty when the order lookup returns a non-success status. With SN null the
             // query ends in "sn=".
             var BasicInfo = "";
-            var client = new HttpClient();
+            using var client = new HttpClient();
             // This runs before the authorization header is added, so the lookup carries no bearer
             // token.
             var res = await client.GetAsync("https://api.vendor.example:924/api/orderquery?sn=" + SN);
@@ -234,12 +234,15 @@ public class OrderPartsViewModel : ObservableRecipient
                                            Remarks = Remark,
                                            AccessoryOrderAddTime = DateTime.Now,
                                            Accessories = accessory
-                                       }))
+                                       })).EnsureSuccessStatusCode()
                       .Content.ReadAsStringAsync();
         }
         catch (Exception e)
         {
+            // The order was not sent: the view stays open with what was entered.
             Log.Error(e.ToString());
+            MessageBoxEx.Show(e.Message, ShowType.Error);
+            return;
         }
         MessageBoxEx.CloseAll();
         MessageBoxEx.Show(Application.Current.Resources["SUBMITED"].ToString(), ShowType.Success);

@@ -34,7 +34,7 @@ namespace Dalvofen.Client.Views.Configuration
                 {
                     Controls.MessageBoxEx.Show("time out", ShowType.Error);
                 }
-            });
+            }, () => _MotorUserInfo != null);
         }
         public SerialPortService SerialPortService { get; }
         private SerialPortServiceNameSpace.Models.MigicMotorInfo _MotorUserInfo;
@@ -145,13 +145,14 @@ namespace Dalvofen.Client.Views.Configuration
             var info = await SerialPortService.Functions.GetMigicMCUserConfig();
             Controls.MessageBoxEx.CloseAll();
             // Null means the motor did not answer. The fields keep their previous values and no
-            // object is stored for writing.
+            // object is stored for writing, so the write command stays disabled until a read.
             if (info == null)
             {
                 Controls.MessageBoxEx.Show(App.Current.Resources["POWER_OFF_TIP"].ToString(), ShowType.Error);
                 return;
             }
             _MotorUserInfo = info;
+            WriteCommand.NotifyCanExecuteChanged();
             // Values read from the device also go through the clamping setters.
             MaxSpeed = info.助力最大限速;
             BootMode = info.启动模式 - 1;

@@ -109,6 +109,8 @@ public partial class MotorDiagnosisReportView : UserControl
             var pngHeight = bitmapImage.PixelHeight;
             page.Width = XUnit.FromPoint(pngWidth);  // Convert pixel to points (1 pixel = 1 point in PDFsharp)
             page.Height = XUnit.FromPoint(pngHeight);
+            // The decode above read the stream to its end.
+            pngStream.Position = 0;
             XImage xImage = XImage.FromStream (pngStream);
             // Draw the image on the PDF page, positioning it at (0, 0)
             gfx.DrawImage(xImage, 0, 0, pngWidth, pngHeight);

@@ -83,10 +83,14 @@ namespace Dalvofen.Client.Views.PelnenixViews
                 return attr.Name;
             })));
 
+            // A field holding the separator, a quote or a line break is quoted, its quotes doubled.
+            string Quote(string v) => v != null && (v.Contains(listSeparator) || v.IndexOfAny(new[] { '"', '\r', '\n' }) >= 0)
+                ? "\"" + v.Replace("\"", "\"\"") + "\"" : v;
+
             foreach (var item in list)
             {
                 // A null property value becomes an empty field.
-                var values = props.Select(p => p.GetValue(item, null)?.ToString());
+                var values = props.Select(p => Quote(p.GetValue(item, null)?.ToString()));
                 sb.AppendLine(string.Join(listSeparator, values));
             }
 

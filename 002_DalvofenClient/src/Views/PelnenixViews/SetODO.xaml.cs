@@ -58,8 +58,8 @@ namespace Dalvofen.Client.Views.PelnenixViews
         {
             try
             {
-                // Empty, non-numeric or beyond-Int32 input throws here and ends in the catch
-                // below. A throw from SetODO lands there too.
+                // Empty, non-numeric or beyond-Int32 input throws here and ends in the first
+                // catch below. Any other throw, such as from SetODO, shows its own message.
                 int odo = int.Parse(odo_box.Text);
                 // The whole history record read on load is sent back, with only ODO changed.
                 CyclingHistoryInfo.ODO里程 = odo;
@@ -74,9 +74,13 @@ namespace Dalvofen.Client.Views.PelnenixViews
                     MessageBoxEx.Show("Faild",ShowType.Error);
                 }
             }
-            catch (Exception)
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 MessageBoxEx.Show(  "Please fill in the correct ODO value!",ShowType.Error);
+            }
+            catch (Exception ex)
+            {
+                MessageBoxEx.Show(ex.Message, ShowType.Error);
             }
 
         }
