@@ -195,8 +195,17 @@ namespace Dalvofen.Client.Views
                 SetStep(step4);
                 return;
             }
-            var client = new HttpClient();
-            file = await client.GetByteArrayAsync(firmware[0].firmwareUrl);
+            try
+            {
+                using var client = new HttpClient();
+                file = await client.GetByteArrayAsync(firmware[0].firmwareUrl);
+            }
+            catch (Exception ex)
+            {
+                Core.Global.Log.Error(ex.ToString());
+                MessageBoxEx.Show(Application.Current.Resources["LOGIN_CONNECT_ERROR"].ToString(), ShowType.Error);
+                return;
+            }
             SetStep(step3);
         }
 

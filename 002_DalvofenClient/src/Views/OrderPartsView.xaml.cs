@@ -173,10 +173,19 @@ public class OrderPartsViewModel : ObservableRecipient
         const string url = "https://api.vendor.example/api/sellGoodsCategory";
         // This check is case-sensitive, unlike the tutorial link: only "CN" gives CN, while "cn"
         // gives EN.
-        var response = await client.GetFromJsonAsync<CatlogRes>(url + "?language=" + (Config.Language == "CN" ? "CN" : "EN"));
-        // Catlogs is replaced as a whole, so ReQueryCommand reloads both the device info and the
-        // catalogue.
-        Catlogs = response.data.ToList();
+        try
+        {
+            var response = await client.GetFromJsonAsync<CatlogRes>(url + "?language=" + (Config.Language == "CN" ? "CN" : "EN"));
+            // Catlogs is replaced as a whole, so ReQueryCommand reloads both the device info and the
+            // catalogue.
+            Catlogs = response.data.ToList();
+        }
+        catch (Exception e)
+        {
+            Log.Error(e.ToString());
+            MessageBoxEx.Show(Application.Current.Resources["LOGIN_CONNECT_ERROR"].ToString(), ShowType.Error);
+            return;
+        }
         var str = JsonConvert.SerializeObject(Catlogs);
 
     }
