@@ -56,13 +56,13 @@ namespace Dalvofen.Tests
         public void ForgottenPassword_IsResetWithTheMailedCode()
         {
             var service = new ChangePasswordService();
-            Assert.False(service.QueryEamilExist("nobody@example.com"));
-            Assert.True(service.QueryEamilExist("line@pelnenix.example"));
+            Assert.False(service.QueryEmailExist("nobody@example.com"));
+            Assert.True(service.QueryEmailExist("line@pelnenix.example"));
             Assert.Equal("INVAILD_VERIFY_CODE", service.FindChangeMyPassword("000000", "line@pelnenix.example", "line456").Message);
             var code = web.Outbox("line@pelnenix.example");
             Assert.True(service.FindChangeMyPassword(code, "line@pelnenix.example", "line456").success);
             LogIn("line@pelnenix.example", "line456");
-            Assert.True(service.QueryEamilExist("line@pelnenix.example"));
+            Assert.True(service.QueryEmailExist("line@pelnenix.example"));
             Assert.True(service.FindChangeMyPassword(web.Outbox("line@pelnenix.example"), "line@pelnenix.example", "line123").success);
         }
 

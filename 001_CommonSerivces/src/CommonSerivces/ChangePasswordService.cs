@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
-using static CommonSerivces.ChangePasswordService;
 using static CommonSerivces.LoginService;
 
 namespace CommonSerivces
@@ -11,7 +10,7 @@ namespace CommonSerivces
 	public class ChangePasswordService
 	{
 		private const string ChangePwdAPI = "http://webapi.dalvofen.example/api/usersPassword/";
-		private const string QueryEamilExistAPI = "http://webapi.dalvofen.example/api/emailCode/";
+		private const string QueryEmailExistAPI = "http://webapi.dalvofen.example/api/emailCode/";
 		private const string FindChangeMyPasswordAPI = "http://webapi.dalvofen.example/api/findChangeMyPassword/";
 
 		public bool ChangePassword(string newPassword)
@@ -39,12 +38,12 @@ namespace CommonSerivces
 			return true;
 		}
 
-		public bool QueryEamilExist(string email)
+		public bool QueryEmailExist(string email)
 		{
 			try
 			{
 				var client = new RestClient();
-				var request = new RestRequest(QueryEamilExistAPI + email, Method.Get);
+				var request = new RestRequest(QueryEmailExistAPI + email, Method.Get);
 				request.AddHeader("authorization", "Bearer " + Token);
 				var response = client.Post(request);
 				if (response.ErrorException != null)
@@ -101,7 +100,6 @@ namespace CommonSerivces
 				bytValue = System.Text.Encoding.UTF8.GetBytes(myString);
 				bytHash = md5.ComputeHash(bytValue);
 				StringBuilder sTemp = new StringBuilder();
-				sTemp.Clear();
 
 
 				for (int i = 0; i < bytHash.Length; i++)

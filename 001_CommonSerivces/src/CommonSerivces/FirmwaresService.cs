@@ -1,22 +1,17 @@
 using Dalvofen.Core.Attributes;
 using static Dalvofen.Core.Global;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.Metadata;
-using System.Security.Cryptography;
-using System.Text.Json.Serialization;
-using System.Timers;
 using static CommonSerivces.LoginService;
 
 namespace CommonSerivces
 {
     public class FirmwaresService
     {
-        private const string FirwaresAPI = "http://webapi.dalvofen.example/api/firmwares/";
+        private const string FirmwaresAPI = "http://webapi.dalvofen.example/api/firmwares/";
 
         public List<FirmwareData> GetFirmwares(string mode,string customerID = "TC011000", string bikeID = "ms0000")
         {
@@ -33,7 +28,7 @@ namespace CommonSerivces
 					bikeID = "ms0000";
 				}
                 mode = mode + "/" + customerID + "/" + bikeID;
-                var request = new RestRequest(FirwaresAPI + mode, Method.Get);
+                var request = new RestRequest(FirmwaresAPI + mode, Method.Get);
                 request.AddHeader("authorization", "Bearer " + Token);
                 var response = client.Get(request);
                 var result = Newtonsoft.Json.JsonConvert.DeserializeObject<RootobjectNoMsg<List<FirmwareData>>>(response.Content);

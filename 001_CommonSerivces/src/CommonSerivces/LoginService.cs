@@ -3,10 +3,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RestSharp;
 using System;
-using System.Linq;
 using System.Net;
-using System.Runtime.InteropServices;
-using System.Security.Cryptography;
 
 namespace CommonSerivces
 {
@@ -29,7 +26,6 @@ namespace CommonSerivces
             {
                 var client = new RestClient();
                 var request = new RestRequest(API_REGISTER, Method.Post);
-                request.Method = Method.Post;
                 request.AddHeader("accept", "*/*");
 
                 request.AddJsonBody(new
@@ -69,7 +65,6 @@ namespace CommonSerivces
             {
                 var client = new RestClient();
                 var request = new RestRequest(API_LOGIN, Method.Post);
-                request.Method = Method.Post;
 
                 request.AddJsonBody(new
                 {

@@ -34,7 +34,7 @@ namespace CommonSerivces
             }
             catch (Exception ex)
             {
-                Dalvofen.Core.Global.Log.Error(ex.ToString());
+                Log.Error(ex.ToString());
                 return new RootobjectNoMsg<object>() { success = false };
             }
         }
@@ -87,7 +87,7 @@ namespace CommonSerivces
             RestResponse response = client.Post(request);
             if (response.ErrorException != null)
             {
-                Dalvofen.Core.Global.Log.Error(response.ErrorException.ToString());
+                Log.Error(response.ErrorException.ToString());
                 return new RootobjectNoMsg<bool>() { success = false };
             }
             return new RootobjectNoMsg<bool>() { success = true };

@@ -75,7 +75,7 @@ namespace CommonService
             var resObject = await client.ExecuteAsync(request);
             if (resObject.StatusCode == HttpStatusCode.OK)
             {
-                var root = Newtonsoft.Json.JsonConvert.DeserializeObject<RootObject<List<PelnenixModelReq>>>(resObject.Content);
+                var root = JsonConvert.DeserializeObject<RootObject<List<PelnenixModelReq>>>(resObject.Content);
             
                 return root.data;
             }

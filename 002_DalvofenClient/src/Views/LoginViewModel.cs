@@ -212,7 +212,7 @@ public class LoginViewModel : ObservableRecipient
             LoginView.SetMessage(null, MessageType.ResetPassword);
             var success = await Task.Run(() =>
             {
-                return new ChangePasswordService().QueryEamilExist(RegisterMail);
+                return new ChangePasswordService().QueryEmailExist(RegisterMail);
             });
 
             if (success)

@@ -1,6 +1,4 @@
 using System;
-using System.Net.Http;
-using System.Runtime.Serialization.Json;
 
 namespace CommonSerivces.Model
 {
