@@ -21,8 +21,7 @@ namespace Dalvofen.Core
             {
                 // Rebuilt on every read, so a change to the Documents folder is picked up. The
                 // folder is not created here; Save fails if it does not exist.
-                string str = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\Dalvofen\\Core\\config.json";
-                return str;
+                return Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\Dalvofen\\Core\\config.json";
             }
         }
         public static MotorType MotorType
@@ -40,7 +39,7 @@ namespace Dalvofen.Core
         /// Volatile so a flag set by the serial port thread is seen at once by other threads
         /// without a lock.
         /// </summary>
-        public static volatile bool IsSeriportLinked = false;
+        public static volatile bool IsSerialPortLinked = false;
         /// <summary>
         /// Three sinks: debug output gets every level, the UI event sink gets every level, and the
         /// file gets Information and above. The file rolls daily, keeps 31 files and caps each at 1

@@ -20,8 +20,8 @@ namespace Dalvofen.Tests
         public async Task Connect_SucceedsOnTheBike_AndReportsMissingPortAndSilentPort()
         {
             using (var bike = new Bike(pair))
-                Assert.True(Global.IsSeriportLinked);
-            Assert.False(Global.IsSeriportLinked);
+                Assert.True(Global.IsSerialPortLinked);
+            Assert.False(Global.IsSerialPortLinked);
 
             var service = new SerialPortService { PortName = pair.Folder + "/missing" };
             Assert.Equal(ConnectedState.COM_NOT_FOUND, (await service.Connect()).ConnectedFailedState);

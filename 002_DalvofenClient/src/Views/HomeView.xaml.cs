@@ -29,7 +29,7 @@ namespace Dalvofen.Client.Views
         {
             InitializeComponent();
             Loaded += HomeView_Loaded;
-            if (Global.IsSeriportLinked)
+            if (Global.IsSerialPortLinked)
             {
                 dislinkRoot.Visibility = Visibility.Collapsed;
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Cryptography;
 using System.IO;
-using Dalvofen.Core;
 
 namespace Dalvofen.Core.Models
 {

@@ -101,7 +101,7 @@ namespace Dalvofen.Core.Models
             get
             {
                 // 0x07 = command 0x42 + length byte 0x05 + the five ASCII bytes of "RESET".
-                return new List<byte>() { 0x07, 0x52, 0x16, 0x07, 0x42, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToList().ToArray();
+                return new List<byte>() { 0x07, 0x52, 0x16, 0x07, 0x42, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToArray();
             }
         }
         #endregion
@@ -114,7 +114,7 @@ namespace Dalvofen.Core.Models
         /// </summary>
         public static byte[] 电池升级指令(int length)
         {
-            return new List<byte>() { 0x07, 0x52, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("BMS_UPD")).Concat(BitConverter.GetBytes(length)).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x52, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("BMS_UPD")).Concat(BitConverter.GetBytes(length)).ToArray();
         }
         #endregion
         #region 电池升级数据
@@ -127,7 +127,7 @@ namespace Dalvofen.Core.Models
         /// </summary>
         public static byte[] 电池升级数据包(int num, int allBags, List<byte> data)
         {
-            return new List<byte>() { 0x07, 0x52, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x52, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToArray();
 
         }
         #endregion
@@ -335,7 +335,7 @@ namespace Dalvofen.Core.Models
         /// </summary>
         public static byte[] 写入Migic电机整车信息(byte[] data)
         {
-            return new List<byte>() { 0x07, 0x51, 0x16, 0x1E, 0x3D, 0x1C }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x51, 0x16, 0x1E, 0x3D, 0x1C }.Concat(data).ToArray();
         }
         #endregion
 
@@ -474,7 +474,7 @@ namespace Dalvofen.Core.Models
         /// </summary>
         public static byte[] 写入电机用户参数(byte[] data)
         {
-            return new List<byte>() { 0x07, 0x51, 0x16, 0x22, 0x1B, 0x20 }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x51, 0x16, 0x22, 0x1B, 0x20 }.Concat(data).ToArray();
         }
         #endregion
 
@@ -531,7 +531,7 @@ namespace Dalvofen.Core.Models
         {
             get
             {
-                return new List<byte>() { 0x07, 0x51, 0x16, 0x07, 0x25, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToList().ToArray();
+                return new List<byte>() { 0x07, 0x51, 0x16, 0x07, 0x25, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToArray();
             }
         }
         #endregion
@@ -540,14 +540,14 @@ namespace Dalvofen.Core.Models
         public static byte[] 电机升级指令(int length)
         {
             // The space in "MC _UPD" keeps the tag at 7 bytes so the 0x0B data length holds.
-            return new List<byte>() { 0x07, 0x51, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("MC _UPD")).Concat(BitConverter.GetBytes(length)).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x51, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("MC _UPD")).Concat(BitConverter.GetBytes(length)).ToArray();
         }
         #endregion
         #region 电机升级数据
 
         public static byte[] 电机升级数据包(int num, int allBags, List<byte> data)
         {
-            return new List<byte>() { 0x07, 0x51, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x51, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToArray();
         }
         #endregion
         #region 电机升级结束
@@ -616,7 +616,7 @@ namespace Dalvofen.Core.Models
         {
             get
             {
-                return new List<byte>() { 0x07, 0x53, 0x16, 0x07, 0x62, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToList().ToArray();
+                return new List<byte>() { 0x07, 0x53, 0x16, 0x07, 0x62, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToArray();
             }
         }
         #endregion
@@ -628,7 +628,7 @@ namespace Dalvofen.Core.Models
         /// </summary>
         public static byte[] 按键升级指令(int length, string type)
         {
-            return new List<byte>() { 0x07, 0x53, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes(type + "_UPD")).Concat(BitConverter.GetBytes(length)).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x53, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes(type + "_UPD")).Concat(BitConverter.GetBytes(length)).ToArray();
         }
         #endregion
 
@@ -636,14 +636,14 @@ namespace Dalvofen.Core.Models
 
         public static byte[] 一体式码表升级指令(int length)
         {
-            return new List<byte>() { 0x07, 0x53, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("OBC_UPD")).Concat(BitConverter.GetBytes(length)).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x53, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("OBC_UPD")).Concat(BitConverter.GetBytes(length)).ToArray();
         }
         #endregion
 
         #region 按键升级数据
         public static byte[] 按键升级数据包(int num, int allBags, List<byte> data)
         {
-            return new List<byte>() { 0x07, 0x53, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x53, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToArray();
         }
         #endregion
         #region 按键升级结束
@@ -711,7 +711,7 @@ namespace Dalvofen.Core.Models
         {
             get
             {
-                return new List<byte>() { 0x07, 0x54, 0x16, 0x07, 0x81, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToList().ToArray();
+                return new List<byte>() { 0x07, 0x54, 0x16, 0x07, 0x81, 0x05 }.Concat(System.Text.Encoding.ASCII.GetBytes("RESET")).ToArray();
             }
         }
         #endregion
@@ -719,13 +719,13 @@ namespace Dalvofen.Core.Models
 
         public static byte[] HMI升级指令(int length)
         {
-            return new List<byte>() { 0x07, 0x54, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("HMI_UPD")).Concat(BitConverter.GetBytes(length)).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x54, 0x16, 0x0D, 0xA1, 0x0B }.Concat(System.Text.Encoding.ASCII.GetBytes("HMI_UPD")).Concat(BitConverter.GetBytes(length)).ToArray();
         }
         #endregion
         #region 显示屏升级数据
         public static byte[] HMI升级数据包(int num, int allBags, List<byte> data)
         {
-            return new List<byte>() { 0x07, 0x54, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToList().ToArray();
+            return new List<byte>() { 0x07, 0x54, 0x16, 0x87, 0xa3, 0x85, 0x01, BitConverter.GetBytes(num)[0], BitConverter.GetBytes(num)[1], BitConverter.GetBytes(allBags)[0], BitConverter.GetBytes(allBags)[1] }.Concat(data).ToArray();
         }
         #endregion
         #region 显示屏升级结束

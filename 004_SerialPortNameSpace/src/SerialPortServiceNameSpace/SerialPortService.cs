@@ -112,7 +112,7 @@ namespace SerialPortServiceNameSpace
                 }
                 if (onlineReply)
                 {
-                    IsSeriportLinked = true;
+                    IsSerialPortLinked = true;
                     return new ConnectMessage(true, ConnectedState.SUCCESS);
                 }
                 Close();
@@ -122,7 +122,7 @@ namespace SerialPortServiceNameSpace
 
         public void Close()
         {
-            IsSeriportLinked = false;
+            IsSerialPortLinked = false;
             try { port?.Close(); } catch (Exception e) { Log.Error(e.Message); }
             port = null;
         }
