@@ -61,7 +61,7 @@ namespace SerialPortServiceNameSpace
                 // U+0000–U+00FF.
                 if (arrays[i] != 0x00 && arrays[i] != 0x20 && arrays[i] != 0xFF)
                 {
-                    str += ((char)arrays[i]).ToString();
+                    str += (char)arrays[i];
                 }
             }
             return str;
@@ -83,7 +83,7 @@ namespace SerialPortServiceNameSpace
                 // stops early.
                 if (arrays[i] != 0x00 && arrays[i] != 0x20 && arrays[i] != 0xFF)
                 {
-                    str += ((char)arrays[i]).ToString();
+                    str += (char)arrays[i];
                 }
             }
             return str;
@@ -129,8 +129,7 @@ namespace SerialPortServiceNameSpace
                 {
                     // Each byte starts every third character; the character after the pair is
                     // skipped whatever it is. byte.Parse throws on characters that are not hex.
-                    byte TempByte = byte.Parse(hexStr.Substring(i * 3, 2), NumberStyles.HexNumber);
-                    bytes[i] = TempByte;
+                    bytes[i] = byte.Parse(hexStr.Substring(i * 3, 2), NumberStyles.HexNumber);
                 }
                 return bytes;
             }
@@ -149,8 +148,7 @@ namespace SerialPortServiceNameSpace
 
                 for (int i = 0; i < byteLength; i++)
                 {
-                    byte TempByte = byte.Parse(hexStr.Substring(i * 2, 2), NumberStyles.HexNumber);
-                    bytes[i] = TempByte;
+                    bytes[i] = byte.Parse(hexStr.Substring(i * 2, 2), NumberStyles.HexNumber);
                 }
                 return bytes;
             }

@@ -238,9 +238,8 @@ namespace SerialPortServiceNameSpace
                 BagRetryTimer.Stop();
                 return;
             }
-            List<byte> buffer = new List<byte>();
             // The UpdateFile indexer is used with the 1-based BagNum.
-            buffer = UpdateFile[BagNum];
+            List<byte> buffer = UpdateFile[BagNum];
             UpdateEvent?.Invoke(BagNum, UpdateFile.Bags, UpdateState.Updating);
             // This method sends the packet at the current BagNum and never advances it. Moving to
             // the next packet happens outside this class.
@@ -378,7 +377,7 @@ namespace SerialPortServiceNameSpace
             // 128-byte blocks, about 300 ms per block. For example, 0803F000 to 0803FFFF is 4096
             // bytes, which means 32 reads and roughly 9.6 s.
             List<string> data = new List<string>();
-            byte[] temp = new byte[4];
+            byte[] temp;
 
             uint Address_Begin;
             uint Addres_End;
@@ -455,9 +454,7 @@ namespace SerialPortServiceNameSpace
         /// </summary>
         public async Task<List<string>> GetErrorLog(ErrorReadAddress address)
         {
-            List<string> data = new List<string>();
-            byte[] temp = new byte[4];
-            temp = BytesExtension.HexStringToBytes(address.StartAddress);
+            byte[] temp = BytesExtension.HexStringToBytes(address.StartAddress);
             var Address_Begin = (uint)((temp[0] << 24) + (temp[1] << 16) + (temp[2] << 8) + temp[3]);
             temp = BytesExtension.HexStringToBytes(address.EndAddress);
             var Addres_End = (uint)((temp[0] << 24) + (temp[1] << 16) + (temp[2] << 8) + temp[3]);
@@ -470,8 +467,7 @@ namespace SerialPortServiceNameSpace
         /// <returns></returns>
         public async Task<List<string>> GetBmsErrorLog(ErrorReadAddress address)
         {
-            byte[] temp = new byte[4];
-            temp = BytesExtension.HexStringToBytes(address.StartAddress);
+            byte[] temp = BytesExtension.HexStringToBytes(address.StartAddress);
             var Address_Begin = (uint)((temp[0] << 24) + (temp[1] << 16) + (temp[2] << 8) + temp[3]);
             temp = BytesExtension.HexStringToBytes(address.EndAddress);
             var Addres_End = (uint)((temp[0] << 24) + (temp[1] << 16) + (temp[2] << 8) + temp[3]);
@@ -782,7 +778,7 @@ namespace SerialPortServiceNameSpace
         {
             BagNum = 1;
             // The type string is passed through unchanged to the announce command.
-            SerialPortService.SendMessage(new SerialPortMessage(nameof(按键升级指令), MessageDatas.按键升级指令(UpdateFile.Count, (type))));
+            SerialPortService.SendMessage(new SerialPortMessage(nameof(按键升级指令), MessageDatas.按键升级指令(UpdateFile.Count, type)));
             BagRetryTimer.Start();
         }
 
@@ -798,8 +794,7 @@ namespace SerialPortServiceNameSpace
                 CompleteUpdatePBU();
                 return;
             }
-            List<byte> buffer = new List<byte>();
-            buffer = UpdateFile[BagNum];
+            List<byte> buffer = UpdateFile[BagNum];
             UpdateEvent?.Invoke(BagNum, UpdateFile.Bags, UpdateState.Updating);
             SerialPortService.SendMessage(new SerialPortMessage($"{nameof(按键升级数据包)}" + $"包号:{BagNum},个数:{UpdateFile.Bags}", MessageDatas.按键升级数据包(BagNum, UpdateFile.Bags, buffer)));
         }
@@ -993,8 +988,7 @@ namespace SerialPortServiceNameSpace
                 CompleteUpdateBMS();
                 return;
             }
-            List<byte> buffer = new List<byte>();
-            buffer = UpdateFile[BagNum];
+            List<byte> buffer = UpdateFile[BagNum];
             UpdateEvent?.Invoke(BagNum, UpdateFile.Bags, UpdateState.Updating);
             SerialPortService.SendMessage(new SerialPortMessage($"{nameof(电池升级数据包)}" + $"包号:{BagNum},个数:{UpdateFile.Bags}", MessageDatas.电池升级数据包(BagNum, UpdateFile.Bags, buffer)));
         }
@@ -1097,8 +1091,7 @@ namespace SerialPortServiceNameSpace
                 CompleteUpdateHMI();
                 return;
             }
-            List<byte> buffer = new List<byte>();
-            buffer = UpdateFile[BagNum];
+            List<byte> buffer = UpdateFile[BagNum];
             UpdateEvent?.Invoke(BagNum, UpdateFile.Bags, UpdateState.Updating);
             SerialPortService.SendMessage(new SerialPortMessage($"{nameof(HMI升级数据包)}" + $"包号:{BagNum},个数:{UpdateFile.Bags}", MessageDatas.HMI升级数据包(BagNum, UpdateFile.Bags, buffer)));
         }
