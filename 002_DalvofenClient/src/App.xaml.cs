@@ -21,7 +21,7 @@ public partial class App : Application
     public static IContainer IOC { get; private set; }
 
     /// <summary>Raised with the new language tag after the user changes the language.</summary>
-    public static Action<string> LanguangeChanged;
+    public static Action<string> LanguageChanged;
 
     protected override void OnStartup(StartupEventArgs e)
     {
@@ -57,7 +57,7 @@ public partial class App : Application
 
     /// <summary>
     /// Swaps the language dictionary. Unless called at start, the choice is saved and
-    /// LanguangeChanged is raised.
+    /// LanguageChanged is raised.
     /// </summary>
     public void ChangeLanguage(string tag, bool isStartup = false)
     {
@@ -69,7 +69,7 @@ public partial class App : Application
         if (isStartup) return;
         Global.Config.Language = tag;
         Global.Config.Save();
-        LanguangeChanged?.Invoke(tag);
+        LanguageChanged?.Invoke(tag);
     }
 
     /// <summary>Sets PrimaryColor and PrimaryBrush from a colour tag such as "#3071B9".</summary>

@@ -118,7 +118,7 @@ namespace Dalvofen.Client
         {
             get => _queryEnable; set => SetProperty(ref _queryEnable, value);
         }
-        public AsyncRelayCommand QueryCommand => new(QeuryInfo);
+        public AsyncRelayCommand QueryCommand => new(QueryInfo);
 
         public string Version => string.Join('.',
                                              Assembly.GetExecutingAssembly()
@@ -166,7 +166,7 @@ namespace Dalvofen.Client
         /// 查询电机信息
         /// </summary>
         /// <returns></returns>
-        public async Task QeuryInfo()
+        public async Task QueryInfo()
         {
             // Clearing first means a device that does not answer a step shows the placeholder
             // rather than the previous device's value; QueryEnable stays off until the last step.

@@ -93,14 +93,12 @@ namespace Dalvofen.Client.Controls
         {
             var PrimaryColor = (System.Windows.Media.Color)App.Current.Resources["PrimaryColor"];
 
-            // RgbToHls returns lightness in its second out, so S holds lightness and L holds
-            // saturation.
-            RgbToHls(PrimaryColor.R, PrimaryColor.G, PrimaryColor.B, out var H, out var S, out var L);
+            RgbToHls(PrimaryColor.R, PrimaryColor.G, PrimaryColor.B, out var H, out var L, out var S);
 
             // c1 raises lightness by half, up to full lightness, for the gradient start, and c2
             // rebuilds the primary colour itself.
-            var c1 = HlsToRgb(H, Math.Min(S * 1.5, 1), L);
-            var c2 = HlsToRgb(H, S * 1.0, L);
+            var c1 = HlsToRgb(H, Math.Min(L * 1.5, 1), S);
+            var c2 = HlsToRgb(H, L, S);
 
             // Children[5] and [6] must remain the g1 and g2 ColorAnimations in the "enter"
             // storyboard, or the hover colours land on other animations.
@@ -153,11 +151,11 @@ namespace Dalvofen.Client.Controls
                 }
                 else if (_g == _max)
                 {
-                    h = ((double)2 + Rdif) - Bdif;
+                    h = (2 + Rdif) - Bdif;
                 }
                 else
                 {
-                    h = ((double)4 + Gdif) - Rdif;
+                    h = (4 + Gdif) - Rdif;
                 }
                 // Pure green (0,255,0) gives Rdif=Bdif=1 and h=(2+1-1)*60=120, with l=0.5 and s=1.
                 h *= 60;

@@ -41,7 +41,7 @@ namespace Dalvofen.Client.Views
                 SerialPortService.Functions.UpdateMC(file);
                 (s as FrameworkElement).Visibility = Visibility.Hidden;
                 WaitForUpdatingView.Visibility = Visibility.Visible;
-                anmition();
+                AnimateView();
                 SerialPortService.Functions.UpdateEvent += Functions_UpdateEvent1;
 
             };
@@ -77,7 +77,7 @@ namespace Dalvofen.Client.Views
             });
 
         }
-        void anmition(bool back = false)
+        void AnimateView(bool back = false)
         {
             if (back)
             {
@@ -131,7 +131,7 @@ namespace Dalvofen.Client.Views
             this.step1.IsSelected = this.step2.IsSelected = this.step3.IsSelected = this.step4.IsSelected = this.step5.IsSelected = false;
             step.IsSelected = true;
             this.step.StepIndex = int.Parse(step.Tag.ToString());
-            anmition();
+            AnimateView();
         }
 
         private void Functions_UpdateEvent(int arg1, int arg2, Core.Models.UpdateState arg3)

@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Json;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
@@ -51,7 +50,7 @@ namespace Dalvofen.Client.Views
         }
         SerialPortServiceNameSpace.SerialPortService SerialPortService { get; set; }
 
-        private void anmition(bool back = false)
+        private void AnimateView(bool back = false)
         {
             if (back)
                 tran.TransitionMode = TransitionMode.Left2Right;
@@ -82,16 +81,16 @@ namespace Dalvofen.Client.Views
                     return;
                 }
                 MessageBoxEx.CloseAll();
-                var url = JsonConvert.DeserializeObject<Rootobject>(await response.Content.ReadAsStringAsync())?.data;
+                var configEntry = JsonConvert.DeserializeObject<Rootobject>(await response.Content.ReadAsStringAsync())?.data;
 
                 // 2. 发送 HTTP GET 请求以获取文本文件内容
                 using HttpClient client = new HttpClient();
-                byte[] fileBytes = await client.GetByteArrayAsync(url.reserveOne);
+                byte[] fileBytes = await client.GetByteArrayAsync(configEntry.reserveOne);
 
                 // 将 byte[] 转换为 UTF-8 编码的 C# 字符串
                 string fileContent = Encoding.UTF8.GetString(fileBytes);
 
-                Dalvofen.Core.Global.Log.Information("配置文本:\r\n" + fileContent);
+                Log.Information("配置文本:\r\n" + fileContent);
 
 
 
@@ -133,7 +132,7 @@ namespace Dalvofen.Client.Views
             step2.IsSelected = step3.IsSelected = step1.IsSelected = false;
             step.IsSelected = true;
             this.step.StepIndex = int.Parse(step.Tag.ToString());
-            this.anmition(false);
+            this.AnimateView(false);
 
         }
         List<byte[]> CMDS = null;
@@ -163,9 +162,9 @@ namespace Dalvofen.Client.Views
             MessageBoxEx.ShowAsync(Application.Current.Resources["LOADING"].ToString());
             List<bool> writeRes = new List<bool>();
 
-            var datasd = "55 AA 07 51 0C 04 28 02 00 F0 E7 93 90 40 F0";
+            var fixedData = "55 AA 07 51 0C 04 28 02 00 F0 E7 93 90 40 F0";
             // 1. 先发送固定数据
-            var hexStrings = datasd.Split(' ');
+            var hexStrings = fixedData.Split(' ');
             List<byte> sendData = new List<byte>();
             hexStrings.ToList().ForEach(b => sendData.Add(Convert.ToByte(b, 16)));
             SerialPortService.SendBytes(sendData.ToArray());

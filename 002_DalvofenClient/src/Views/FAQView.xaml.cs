@@ -13,7 +13,7 @@ namespace Dalvofen.Client.Views
         {
             InitializeComponent();
             this.Loaded += FAQView_Loaded;
-            App.LanguangeChanged = lan =>
+            App.LanguageChanged = lan =>
             {
                 (this.DataContext as FAQViewViewModel)?.OnActive();
             };

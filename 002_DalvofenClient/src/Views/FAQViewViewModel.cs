@@ -97,7 +97,7 @@ public class FAQViewViewModel : ObservableRecipient
                 }
                 MainWindow.Back();
 
-                App.LanguangeChanged = null;
+                App.LanguageChanged = null;
             });
         }
     }
@@ -109,7 +109,7 @@ public class FAQViewViewModel : ObservableRecipient
 
 
         // Loading runs on a thread-pool thread so the loading box stays responsive.
-        var temp = await Task.Run(() =>
+        AllData = await Task.Run(() =>
         {
             MeasureService measureService = new MeasureService();
 
@@ -118,8 +118,6 @@ public class FAQViewViewModel : ObservableRecipient
 
             return data.data.ToList();
         });
-        
-        AllData = temp;
         
         MessageBoxEx.CloseAll();
 

@@ -289,10 +289,10 @@ namespace Dalvofen.Client.Views
                     if (SelectedFirmware != null)
                         try
                         {
-                            string s = CurrentFW.Split('_')[0].Replace("V", string.Empty);
-                            string s2 = SelectedFirmware.firmwareVer.Split('_')[0].Replace("V", string.Empty);
-                            int num = VersionCompare(s, s2);
-                            if (num == 0 || num == 1)
+                            string currentVersion = CurrentFW.Split('_')[0].Replace("V", string.Empty);
+                            string selectedVersion = SelectedFirmware.firmwareVer.Split('_')[0].Replace("V", string.Empty);
+                            int compared = VersionCompare(currentVersion, selectedVersion);
+                            if (compared == 0 || compared == 1)
                             {
                                 MessageBoxEx.Show(Application.Current.Resources["LATEST_VERSION"].ToString()!, ShowType.Success);
                                 return;
@@ -309,8 +309,7 @@ namespace Dalvofen.Client.Views
             try
             {
                 using HttpClient client = new HttpClient();
-                byte[] data = await client.GetByteArrayAsync(url);
-                file = data;
+                file = await client.GetByteArrayAsync(url);
             }
             catch (Exception e)
             {
@@ -500,27 +499,27 @@ namespace Dalvofen.Client.Views
 
         internal static int VersionCompare(string version1, string version2)
         {
-            int[] array = version1.Split('.').Select(int.Parse).ToArray();
-            int[] array2 = version2.Split('.').Select(int.Parse).ToArray();
-            for (int i = 0; i < array.Length; i++)
+            int[] numbers1 = version1.Split('.').Select(int.Parse).ToArray();
+            int[] numbers2 = version2.Split('.').Select(int.Parse).ToArray();
+            for (int i = 0; i < numbers1.Length; i++)
             {
-                if (i >= array2.Length)
+                if (i >= numbers2.Length)
                 {
                     return 1;
                 }
 
-                if (array[i] < array2[i])
+                if (numbers1[i] < numbers2[i])
                 {
                     return -1;
                 }
 
-                if (array[i] > array2[i])
+                if (numbers1[i] > numbers2[i])
                 {
                     return 1;
                 }
             }
 
-            if (array.Length < array2.Length)
+            if (numbers1.Length < numbers2.Length)
             {
                 return -1;
             }

@@ -80,7 +80,7 @@ namespace Dalvofen.Client.Views
             }
             // Awaited after the visibility rules, so menus are already set while the query runs.
             // An exception here surfaces on the dispatcher, because the handler is async void.
-            await App.IOC.Resolve<MainWindowViewModel>().QeuryInfo();
+            await App.IOC.Resolve<MainWindowViewModel>().QueryInfo();
         }
 
         private void MotorDiagnosisClick(object sender, MouseButtonEventArgs e)
@@ -90,7 +90,7 @@ namespace Dalvofen.Client.Views
 
         private async void QueryClick(object sender, RoutedEventArgs e)
         {
-            await App.IOC.Resolve<MainWindowViewModel>().QeuryInfo();
+            await App.IOC.Resolve<MainWindowViewModel>().QueryInfo();
         }
 
         private void ConnectClick(object sender, MouseButtonEventArgs e)

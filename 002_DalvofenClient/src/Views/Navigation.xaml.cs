@@ -62,7 +62,7 @@ namespace Dalvofen.Client.Views
             MainWindow.ChangeView(new LoginView());
             App.IOC.Resolve<MainWindowViewModel>().Disposed();
             App.IOC.Resolve<ConnectViewModel>().Disposed();
-            App.LanguangeChanged = null;
+            App.LanguageChanged = null;
         }
 
         /// <summary>

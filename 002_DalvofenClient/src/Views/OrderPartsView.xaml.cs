@@ -144,15 +144,15 @@ public class OrderPartsViewModel : ObservableRecipient
         // The loading box is closed before the catalogue request, so it only covers the two serial
         // reads.
         MessageBoxEx.ShowAsync(Application.Current.Resources["LOADING"].ToString());
-        var resu = await SerialPortService.Functions.GetMotorInfo();
+        var motor = await SerialPortService.Functions.GetMotorInfo();
         // An empty FW counts as no motor reply: Model, SN, FW and Hardware all keep their previous
         // values.
-        if (!string.IsNullOrEmpty(resu.FW))
+        if (!string.IsNullOrEmpty(motor.FW))
         {
-            Model = resu.Model;
-            SN = resu.SN;
-            FW = resu.FW;
-            Hardware = resu.HW;
+            Model = motor.Model;
+            SN = motor.SN;
+            FW = motor.FW;
+            Hardware = motor.HW;
         }
         var meter = await SerialPortService.Functions.GetPBUInfo();
         // A null meter reply leaves MeterModel and MeterSn unchanged.

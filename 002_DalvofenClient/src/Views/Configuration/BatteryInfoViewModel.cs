@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Serilog.Filters;
 using SerialPortServiceNameSpace;
 using SerialPortServiceNameSpace.Models;
 using System;
