@@ -17,10 +17,10 @@ public partial class OrderLog : UserControl
     {
         InitializeComponent();
         // Loading the view and changing page both refetch the whole log through ToPage.
-        Loaded += HistoryInfo_Loaded;
+        Loaded += OrderLog_Loaded;
     }
 
-    private async void HistoryInfo_Loaded(object sender, RoutedEventArgs e)
+    private async void OrderLog_Loaded(object sender, RoutedEventArgs e)
     {
         await ((OrderLogViewModel)DataContext).ToPage();
     }

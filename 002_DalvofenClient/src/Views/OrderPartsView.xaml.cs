@@ -26,10 +26,10 @@ public partial class OrderPartsView : UserControl
     public OrderPartsView()
     {
         InitializeComponent();
-        Loaded += HistoryInfo_Loaded;
+        Loaded += OrderPartsView_Loaded;
     }
 
-    private async void HistoryInfo_Loaded(object sender, RoutedEventArgs e)
+    private async void OrderPartsView_Loaded(object sender, RoutedEventArgs e)
     {
         await ((OrderPartsViewModel)DataContext).OnActive();
     }
@@ -96,10 +96,10 @@ public class OrderPartsViewModel : ObservableRecipient
     {
         get => _address; set => SetProperty(ref _address, value);
     }
-    private string? _reamrk;
+    private string? _remark;
     public string? Remark
     {
-        get => _reamrk; set => SetProperty(ref _reamrk, value);
+        get => _remark; set => SetProperty(ref _remark, value);
     }
 
     private List<CatlogResData>? _catlogs;

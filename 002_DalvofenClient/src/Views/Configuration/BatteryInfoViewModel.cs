@@ -170,19 +170,19 @@ namespace Dalvofen.Client.Views.Configuration
                     HW = info.HW;
                     FW = info.FW;
                     SN = info.SN;
-                    var info2 = await SerialPortService.Functions.GetBSMDesignInfo();
+                    var designInfo = await SerialPortService.Functions.GetBSMDesignInfo();
                     // Design data is optional; when it is null, these three fields stay empty.
-                    if (info2 != null)
+                    if (designInfo != null)
                     {
-                        DesignCapcity = (info2.Design_Capcity) + " mAh";
-                        Design_Voltage = (info2.Design_Voltage) + " V";
-                        Cell_Model = info2.Cell_Model;
+                        DesignCapcity = designInfo.Design_Capcity + " mAh";
+                        Design_Voltage = designInfo.Design_Voltage + " V";
+                        Cell_Model = designInfo.Cell_Model;
                         
                     }
                     var detail = await SerialPortService.Functions.GetBsmDetailInfo();
                     // Only this entry of the detail map is used. If the key is missing,
                     // HistoryInfo keeps its previous value.
-                    var value = detail.GetValueOrDefault("电池历史信息") ?? null;
+                    var value = detail.GetValueOrDefault("电池历史信息");
                     if (value!=null)
                     {
                         HistoryInfo = value;

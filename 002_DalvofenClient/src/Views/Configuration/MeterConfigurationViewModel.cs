@@ -163,7 +163,7 @@ namespace Dalvofen.Client.Views.Configuration
                 // power-off path below.
                 if (!string.IsNullOrEmpty(info.FW) && !string.IsNullOrEmpty(info.Model))
                 {
-                    MotorInfo info2 = null;
+                    MotorInfo hmiInfo = null;
                     // The match ignores case and "CN" is tested before "MK", so a model containing
                     // both is PBU_ONLY. That type has no user settings to read, and writing stays
                     // disabled.
@@ -184,10 +184,10 @@ namespace Dalvofen.Client.Views.Configuration
                         PbuFW = info.FW;
                         // The HMI is a second unit, so its identity is read separately from the
                         // PBU.
-                        info2 = await SerialPortService.Functions.GetHMIInfo();
-                        HmiModel = info2.Model;
-                        HmiSN = info2.SN;
-                        HmiFW = info2.FW;
+                        hmiInfo = await SerialPortService.Functions.GetHMIInfo();
+                        HmiModel = hmiInfo.Model;
+                        HmiSN = hmiInfo.SN;
+                        HmiFW = hmiInfo.FW;
                         Hmi_OBC_UserInfo = await SerialPortService.Functions.GetHMIUserConfig();
                         // If the settings are null, the code falls through to the power-off path
                         // even though the identity fields are already filled.

@@ -15,7 +15,7 @@ namespace Dalvofen.Client.Views.Configuration
         {
             InitializeComponent();
             this.MotorInfo = info;
-            Loaded += MotorConfiguration_Loaded;
+            Loaded += MigicMotorConfiguration_Loaded;
             // For MigicMotorG04 the write button is hidden, so its settings can only be viewed.
             if (Core.Global.MotorType== Core.MotorType.MigicMotorG04)
             {
@@ -23,7 +23,7 @@ namespace Dalvofen.Client.Views.Configuration
             }
         }
 
-        private async void MotorConfiguration_Loaded(object sender, RoutedEventArgs e)
+        private async void MigicMotorConfiguration_Loaded(object sender, RoutedEventArgs e)
         {
             var viewModel = DataContext as MigicMotorConfigurationViewModel;
             // Identity is copied before OnActive so it is visible while the settings load.

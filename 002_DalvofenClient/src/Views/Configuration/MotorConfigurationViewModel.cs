@@ -256,9 +256,9 @@ namespace Dalvofen.Client.Views.Configuration
         public async Task OnActive()
         {
             MessageBoxEx.ShowAsync(Application.Current.Resources["LOADING"].ToString());
-            var view = await SerialPortService.Functions.GetMCUserConfig();
+            var userInfo = await SerialPortService.Functions.GetMCUserConfig();
             MessageBoxEx.CloseAll();
-            if (view == null)
+            if (userInfo == null)
             {
                 MessageBoxEx.Show(Application.Current.Resources["POWER_OFF_TIP"].ToString(),
                     ShowType.Error);
@@ -266,21 +266,21 @@ namespace Dalvofen.Client.Views.Configuration
                 return;
             }
 
-            _MotorUserInfo = view;
-            MaxSpeed = view.speedlimit & 0x7F;
-            BootMode = view.启动模式 - 1;
-            TirePerimeter = view.轮胎周长;
-            AdjustmentValueOfTire = (sbyte)view.周长微调值;
-            EcoAssis = view.ECO助力比增益;
-            EcoAcce = view.ECO加速度增益;
-            NomalAssis = view.NORM助力比增益;
-            NomalAcce = view.NORM加速度增益;
-            SportAssis = view.SPORT助力比增益;
-            SportAcce = view.SPORT加速度增益;
-            TurboAssis = view.TURBO助力比增益;
-            TurboAcce = view.TURBO加速度增益;
-            SmartAssis = view.SMART助力比增益;
-            SmartAcce = view.SMART加速度增益;
+            _MotorUserInfo = userInfo;
+            MaxSpeed = userInfo.speedlimit & 0x7F;
+            BootMode = userInfo.启动模式 - 1;
+            TirePerimeter = userInfo.轮胎周长;
+            AdjustmentValueOfTire = (sbyte)userInfo.周长微调值;
+            EcoAssis = userInfo.ECO助力比增益;
+            EcoAcce = userInfo.ECO加速度增益;
+            NomalAssis = userInfo.NORM助力比增益;
+            NomalAcce = userInfo.NORM加速度增益;
+            SportAssis = userInfo.SPORT助力比增益;
+            SportAcce = userInfo.SPORT加速度增益;
+            TurboAssis = userInfo.TURBO助力比增益;
+            TurboAcce = userInfo.TURBO加速度增益;
+            SmartAssis = userInfo.SMART助力比增益;
+            SmartAcce = userInfo.SMART加速度增益;
         }
 
         public int CorrectValue(int value)

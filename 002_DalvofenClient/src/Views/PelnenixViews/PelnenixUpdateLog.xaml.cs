@@ -24,17 +24,17 @@ namespace Dalvofen.Client.Views.PelnenixViews
     /// </summary>
     public partial class PelnenixUpdateLog : UserControl
     {
-        private List<UpdateLogReq> pelnenixModelReqs;
+        private List<UpdateLogReq> updateLogs;
         public PelnenixUpdateLog()
         {
             InitializeComponent();
             start.SelectedDate = DateTime.Now;
             end.SelectedDate = DateTime.Now;
-            this.Loaded += PelnenixBindLog_Loaded;
+            this.Loaded += PelnenixUpdateLog_Loaded;
 
         }
 
-        private void PelnenixBindLog_Loaded(object sender, RoutedEventArgs e)
+        private void PelnenixUpdateLog_Loaded(object sender, RoutedEventArgs e)
         {
             // Loads on open with both pickers set to today, so the first list covers only today's
             // records.
@@ -49,9 +49,9 @@ namespace Dalvofen.Client.Views.PelnenixViews
             // Not awaited, so the loading box stays up while the query runs and is closed once it
             // returns.
             MessageBoxEx.ShowAsync("Loading...");
-            pelnenixModelReqs = await PelnenixService.GetPelnenixUpdateLog(startTime, endTime);
+            updateLogs = await PelnenixService.GetPelnenixUpdateLog(startTime, endTime);
             MessageBoxEx.CloseAll();
-            ReportedList.ItemsSource = pelnenixModelReqs;
+            ReportedList.ItemsSource = updateLogs;
         }
 
         private void BackClick(object sender, RoutedEventArgs e)
@@ -104,13 +104,13 @@ namespace Dalvofen.Client.Views.PelnenixViews
             
             // Null only before the first query returns. An empty result still exports a
             // header-only file.
-            if (pelnenixModelReqs == null)
+            if (updateLogs == null)
             {
                 MessageBoxEx.Show("No Data",ShowType.Error);
                 return;
             }
 
-            var list = ListToCsv(pelnenixModelReqs);
+            var csv = ListToCsv(updateLogs);
 
             var dialog = new Microsoft.Win32.SaveFileDialog
             {
@@ -122,18 +122,18 @@ namespace Dalvofen.Client.Views.PelnenixViews
             if (dialog.ShowDialog() == true)
             {
 
-                File.WriteAllText(dialog.FileName, list);
+                File.WriteAllText(dialog.FileName, csv);
                 MessageBoxEx.Show("Download Success",ShowType.Success);
             }
         }
 
         private async void ApplyClick(object sender, RoutedEventArgs e)
         {
-            string? s = start.SelectedDate?.ToString("yyyy-MM-dd");
+            string? startTime = start.SelectedDate?.ToString("yyyy-MM-dd");
             // The end bound is the day after the chosen date, so the chosen end day is included in
             // full. Picking the 5th as the end sends the 6th.
             string? endTime = end.SelectedDate?.AddDays(1).ToString("yyyy-MM-dd");
-            await Query(s, endTime);
+            await Query(startTime, endTime);
         }
     }
 }

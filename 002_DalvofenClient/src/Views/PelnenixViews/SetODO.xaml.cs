@@ -22,7 +22,6 @@ namespace Dalvofen.Client.Views.PelnenixViews
 
         private SerialPortService SerialPortService { get; set; }
         private CyclingHistoryInfo CyclingHistoryInfo { get; set; }
-        private List<PelnenixModelReq> pelnenixModelReqs;
         public SetODO()
         {
             InitializeComponent();
