@@ -193,35 +193,35 @@ namespace Dalvofen.Client.Views
         {
             OnPropertyChanged("Show_CustomerID_BikeID");
             OnPropertyChanged("TitleText");
-            MotorInfo motor = null;
+            MotorInfo unitInfo = null;
             switch (UpdateType)
             {
                 case UpdateType.MC:
-                    motor = await SerialPortService.Functions.GetMotorInfo();
+                    unitInfo = await SerialPortService.Functions.GetMotorInfo();
                     break;
                 case UpdateType.HMI:
-                    motor = await SerialPortService.Functions.GetHMIInfo();
+                    unitInfo = await SerialPortService.Functions.GetHMIInfo();
                     break;
                 case UpdateType.PBU:
-                    motor = await SerialPortService.Functions.GetPBUInfo();
+                    unitInfo = await SerialPortService.Functions.GetPBUInfo();
                     break;
                 case UpdateType.BMS:
-                    motor = await SerialPortService.Functions.GetBSMInfo();
+                    unitInfo = await SerialPortService.Functions.GetBSMInfo();
                     break;
                 default:
                     break;
             }
 
-            if (motor == null)
+            if (unitInfo == null)
             {
                 BikeID = CustomerID = CurrentFW = Model = string.Empty;
                 return;
             }
-            Model = motor.Model;
-            CurrentFW = motor.FW;
-            BikeID = motor.BikeID;
-            CustomerID = motor.CustomerID;
-            SN = motor.SN;
+            Model = unitInfo.Model;
+            CurrentFW = unitInfo.FW;
+            BikeID = unitInfo.BikeID;
+            CustomerID = unitInfo.CustomerID;
+            SN = unitInfo.SN;
         }
 
         public async Task QueryFirmware()
@@ -233,10 +233,10 @@ namespace Dalvofen.Client.Views
                 openFileDialog.Filter = "Binary files (*.bin)|*.bin|All files (*.*)|*.*";
                 if (openFileDialog.ShowDialog().GetValueOrDefault())
                 {
-                    string line = openFileDialog.FileName;
+                    string path = openFileDialog.FileName;
                     try
                     {
-                        file = File.ReadAllBytes(line);
+                        file = File.ReadAllBytes(path);
                         ShowView += 3;
                     }
                     catch (Exception)
@@ -372,7 +372,7 @@ namespace Dalvofen.Client.Views
                     {
                         addTime = DateTime.Now,
                         companyId = LoginService.UserData.companyId.ToString(),
-                        email = LoginService.UserData.userName.ToString(),
+                        email = LoginService.UserData.userName,
                         unitCategoryName = UpdateType.ToString(),
                         unitModel = Model,
                         unitNewVer = SelectedFirmware?.firmwareVer ?? "",
@@ -417,10 +417,10 @@ namespace Dalvofen.Client.Views
             {
                 return;
             }
-            string line = openFileDialog.FileName;
+            string path = openFileDialog.FileName;
             try
             {
-                file = File.ReadAllBytes(line);
+                file = File.ReadAllBytes(path);
                 ShowView += 3;
             }
             catch (Exception)

@@ -76,10 +76,10 @@ public class HistoryInfoLogViewModel : ObservableRecipient
     {
         // Feedback state 2 maps to PROCESSING and 3 maps to COMPLETED. Every other state keeps
         // SUBMITED.
-        Func<int, string> fun = (int state) => state switch
+        Func<int, string> progressText = (int state) => state switch
         {
-            2 => "processing".ToUpper(),
-            3 => "completed".ToUpper(),
+            2 => "PROCESSING",
+            3 => "COMPLETED",
             _ => "SUBMITED"
         };
         // Kept so that Complaint can send this report's id.
@@ -91,7 +91,7 @@ public class HistoryInfoLogViewModel : ObservableRecipient
         // SUBMITED.
         if (oemerrorfeedbacks.Any())
         {
-            Progress = fun(Oemerrorfeedbacks.FirstOrDefault().state);
+            Progress = progressText(Oemerrorfeedbacks.FirstOrDefault().state);
         }
 
         ShowDetail = true;
@@ -111,14 +111,14 @@ public class HistoryInfoLogViewModel : ObservableRecipient
 
     public async Task Complaint()
     {
-        var view = new ComplaintWindow();
-        view.ShowDialog();
-        string inputdata = view.ComplaintContent;
+        var dialog = new ComplaintWindow();
+        dialog.ShowDialog();
+        string inputdata = dialog.ComplaintContent;
         // The complaint is sent only when the dialog returns true. The report id must parse as a
         // Guid or Guid.Parse throws.
-        if (view.DialogResult == true)
+        if (dialog.DialogResult == true)
         {
-            var result = await Task.Run(() => new MotorErrorReportService().Complaint(Guid.Parse(_selectedErrorReportData.id), LoginService.UserData.userName.ToString(), inputdata));
+            var result = await Task.Run(() => new MotorErrorReportService().Complaint(Guid.Parse(_selectedErrorReportData.id), LoginService.UserData.userName, inputdata));
             if (result.success)
                 MessageBoxEx.Show(Application.Current.Resources["COMPLAINT_ACCEPTED"].ToString(), ShowType.Success);
             else

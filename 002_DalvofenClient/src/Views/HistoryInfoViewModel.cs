@@ -226,7 +226,7 @@ public class HistoryInfoViewModel : ObservableRecipient
             companyId = LoginService.UserData.companyId.ToString(),
             addUserId = LoginService.UserData.id.ToString(),
             addUser = LoginService.UserData.userName,
-            userCategroy = LoginService.UserData.userCategory.userCategoryName.ToString(),
+            userCategroy = LoginService.UserData.userCategory.userCategoryName,
             model = Model,
             motorSn = SN,
             hardwareVersion = Hardware,
@@ -246,7 +246,7 @@ public class HistoryInfoViewModel : ObservableRecipient
         };
 
         // SendReport runs on the thread pool so the UI stays responsive while the request is out.
-        var rootobject = await Task.Run(() => (RootobjectNoMsg<object>)new MotorErrorReportService().SendReport(data));
+        var rootobject = await Task.Run(() => new MotorErrorReportService().SendReport(data));
         if (rootobject.success)
         {
             MessageBoxEx.Show(Application.Current.Resources["SUBMITED"].ToString(), ShowType.Success);

@@ -140,7 +140,7 @@ public class HistoryInfoWithoutConnectViewModel : ObservableRecipient
             companyId = LoginService.UserData.companyId.ToString(),
             addUserId = LoginService.UserData.id.ToString(),
             addUser = LoginService.UserData.userName,
-            userCategroy = LoginService.UserData.userCategory.userCategoryName.ToString(),
+            userCategroy = LoginService.UserData.userCategory.userCategoryName,
             model = Model,
             motorSn = SN,
             hardwareVersion = Hardware,
@@ -158,7 +158,7 @@ public class HistoryInfoWithoutConnectViewModel : ObservableRecipient
 
         // Sent off the UI thread. Only a successful result leaves the page, and a failure keeps
         // the entered data for another try.
-        var rootobject = await Task.Run(() => (RootobjectNoMsg<object>)new MotorErrorReportService().SendReport(data));
+        var rootobject = await Task.Run(() => new MotorErrorReportService().SendReport(data));
         if (rootobject.success)
         {
             MessageBoxEx.Show(Application.Current.Resources["SUBMITED"].ToString(), ShowType.Success);

@@ -196,9 +196,6 @@ public class LoginViewModel : ObservableRecipient
 
         SendEmail = new(async () =>
         {
-            string pass = LoginView.GetRegisterPassword();
-            string confirmPass = LoginView.GetRegisterConfirmPassword();
-
             // Only the e-mail is required here. Loading is not changed by this command.
             if (new[] { RegisterMail}.Any(string.IsNullOrEmpty))
             {
@@ -240,7 +237,7 @@ public class LoginViewModel : ObservableRecipient
             Loading = true;
 
             // Any unsuccessful result is reported with the INVAILD_VERIFY_CODE message.
-            var rootObj = await Task.Run(() => (RootObject<object>)new ChangePasswordService().FindChangeMyPassword(VerifyCode, RegisterMail, pass));
+            var rootObj = await Task.Run(() => new ChangePasswordService().FindChangeMyPassword(VerifyCode, RegisterMail, pass));
             if (rootObj.success == true)
             {
                 LoginView.SetMessage("CHANGE_SUCCESS", MessageType.ResetPassword, true);
@@ -291,14 +288,14 @@ public class LoginViewModel : ObservableRecipient
 
             Loading = true;
 
-            var success = await Task.Run(() =>
+            var result = await Task.Run(() =>
             {
-                return (RootObject<object>)new LoginService().RegisterUser(RegisterMail, pass, CompanyName, CompanyAddress, PhoneNumber,Country,RealName);
+                return new LoginService().RegisterUser(RegisterMail, pass, CompanyName, CompanyAddress, PhoneNumber,Country,RealName);
             });
 
             // Any unsuccessful result is shown with the REGISTER_REGISTERED message. Success
             // starts the same 60-second countdown as the reset mail.
-            if (success.success)
+            if (result.success)
             {
                 LoginView.SetMessage("REGISTER_EMAIL_SENT", MessageType.Register, true);
                 LoginView.RegisterButtonDisable60s();
