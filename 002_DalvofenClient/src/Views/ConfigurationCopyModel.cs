@@ -33,7 +33,7 @@ namespace Dalvofen.Client.Views
             // Convert.ToByte throws OverflowException above 255, so single-byte fields reject
             // large values instead of wrapping.
             configGroup0.Add(Convert.ToByte(getConfigValue(text, "指拨模式")));
-            configGroup0.Add((Convert.ToByte(getConfigValue(text, "启动模式"))));
+            configGroup0.Add(Convert.ToByte(getConfigValue(text, "启动模式")));
             configGroup0.AddRange(intTobyte(getConfigValue(text, "停机时间")));
             configGroup0.Add(Convert.ToByte(getConfigValue(text, "限速值")));
             configGroup0.Add(Convert.ToByte(getConfigValue(text, "下降速度")));
@@ -77,13 +77,13 @@ namespace Dalvofen.Client.Views
             // The dot skips one separator character. The rest of the line, without its line
             // break ("\r\n" or "\n"), splits on "-", so
             // "A12-B7" gives CustomerID "A12" and BikeID "B7". A value without "-" throws on
-            // temp[1]. Without the line, both stay null.
+            // parts[1]. Without the line, both stay null.
             var match = Regex.Match(text, @"软件属性.([^\r\n]*)");
             if (match.Success)
             {
-                var temp = match.Groups[1].Value.Split("-");
-                result.CustomerID = temp[0];
-                result.BikeID = temp[1];
+                var parts = match.Groups[1].Value.Split("-");
+                result.CustomerID = parts[0];
+                result.BikeID = parts[1];
 
             }
 

@@ -85,9 +85,9 @@ namespace Dalvofen.Client.Views
                         client.PutObject("dalvofen-web", key, file);
                         attachment.Url = "https://www.dalvofen.example/" + key;
                     }
-                    catch (Exception exx)
+                    catch (Exception ex)
                     {
-                        Global.Log.Error(exx.ToString());
+                        Global.Log.Error(ex.ToString());
 
                     }
                 });

@@ -20,7 +20,7 @@ namespace Dalvofen.Client.Views.Diagnosis;
 /// </summary>
 public partial class MotorDiagnosisReportView : UserControl
 {
-    public MotorDiagnosisReportView(CyclingHistoryInfo his, MotorInfo info, List<bool> isFault)
+    public MotorDiagnosisReportView(CyclingHistoryInfo history, MotorInfo info, List<bool> isFault)
     {
         InitializeComponent();
         model_box.Text = info.Model;
@@ -28,10 +28,10 @@ public partial class MotorDiagnosisReportView : UserControl
         fw_box.Text = info.FW;
         customer_box.Text = $"{info.CustomerID}-{info.BikeID}";
         // The odometer is stored in tenths of a km, e.g. 1234 shows "123.4 km".
-        odo_box.Text = (his.ODO里程 / 10d).ToString("0.0") + " km";
-        odo_time_box.Text = his.ODO时间 + "min";
-        trip_box.Text = (his.TRIP里程 / 10d).ToString("0.0") + " km";
-        trip_time_box.Text = his.TRIP时间 + " min";
+        odo_box.Text = (history.ODO里程 / 10d).ToString("0.0") + " km";
+        odo_time_box.Text = history.ODO时间 + "min";
+        trip_box.Text = (history.TRIP里程 / 10d).ToString("0.0") + " km";
+        trip_time_box.Text = history.TRIP时间 + " min";
         account.Text = LoginService.UserData.userName;
         date.Text = DateTime.Now.ToString("yyyy-MM-dd");
         // This timestamp is also the default PDF file name.
@@ -78,13 +78,13 @@ public partial class MotorDiagnosisReportView : UserControl
         MemoryStream pdfStream = new MemoryStream();
         // Save leaves pngStream at its end; the converter rewinds it before reading.
         ConvertPngMemoryStreamToPdf(pngStream, pdfStream);
-        var fb = new SaveFileDialog();
-        fb.FileName = Report_Box.Text;
-        fb.Filter = "PDF Files (*.pdf)|*.pdf";
+        var dialog = new SaveFileDialog();
+        dialog.FileName = Report_Box.Text;
+        dialog.Filter = "PDF Files (*.pdf)|*.pdf";
         // Cancelling the dialog discards the rendered PDF.
-        if (fb.ShowDialog() == true)
+        if (dialog.ShowDialog() == true)
         {
-            System.IO.File.WriteAllBytes(fb.FileName, pdfStream.ToArray());
+            System.IO.File.WriteAllBytes(dialog.FileName, pdfStream.ToArray());
         }
     }
 
