@@ -105,23 +105,23 @@ namespace CommonSerivces
                 var token = result.Value<string>("token");
                 Token = token;
                 Password = pass;
-                var request2 = new RestRequest(API_USER, Method.Get);
-                request2.AddHeader("authorization", "Bearer " + token);
-                var response2 = client.Get(request2);
-                if (response2.ErrorException != null)
+                var userRequest = new RestRequest(API_USER, Method.Get);
+                userRequest.AddHeader("authorization", "Bearer " + token);
+                var userResponse = client.Get(userRequest);
+                if (userResponse.ErrorException != null)
                 {
                     return new RootobjectNoMsg<UserData>() { success = false, Message = "connectfail" };
                 }
 
-                var result2 = Newtonsoft.Json.JsonConvert.DeserializeObject<RootobjectNoMsg<UserData>>(response2.Content);
-                UserID = result2.data.id;
-                UserData = result2.data;
+                var userResult = Newtonsoft.Json.JsonConvert.DeserializeObject<RootobjectNoMsg<UserData>>(userResponse.Content);
+                UserID = userResult.data.id;
+                UserData = userResult.data;
                 
                 if (!isGetToken)
                 {
                     StartRefreshTokenTimer(user,pass);
                 }
-                    return result2;
+                    return userResult;
             }
             catch (Exception e)
             {

@@ -28,8 +28,7 @@ namespace CommonSerivces
             string url = "http://webapi.example/api/troubleshooting/language/" + languageString;
             RestRequest request = new RestRequest(url, Method.Get);
             var response = Client.Get(request);
-            var str = response.Content;
-            return JsonConvert.DeserializeObject<Rootobject>(str);
+            return JsonConvert.DeserializeObject<Rootobject>(response.Content);
         }
     }
 

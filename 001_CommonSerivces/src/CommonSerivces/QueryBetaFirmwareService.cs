@@ -19,9 +19,8 @@ namespace CommonSerivces
                 request.AddHeader("authorization", "Bearer " + LoginService.Token);
                 //执行请求
                 var response = client.Get(request);
-                var str = response.Content;
                 //获取响应结果，反序列化为结构体
-                return JsonConvert.DeserializeObject<RootObject<BetaFirmwareModel>>(str);
+                return JsonConvert.DeserializeObject<RootObject<BetaFirmwareModel>>(response.Content);
             }
             catch (Exception ex)
             {
