@@ -223,10 +223,10 @@ namespace Dalvofen.Client.Views
             {
                 HttpClient client = new HttpClient();
                 string? Order = "";
-                var getres = await client.GetAsync("https://api.vendor-service.example:924/api/orderquery?sn=" + info.SN);
-                if (getres.IsSuccessStatusCode)
+                var orderResponse = await client.GetAsync("https://api.vendor-service.example:924/api/orderquery?sn=" + info.SN);
+                if (orderResponse.IsSuccessStatusCode)
                 {
-                    var json = await getres.Content.ReadAsStringAsync();
+                    var json = await orderResponse.Content.ReadAsStringAsync();
                     Order = (JObject.Parse(json)["order"]).ToString();
                 }
                 string content = JsonConvert.SerializeObject(new ChangeMotorInfo()
@@ -240,7 +240,7 @@ namespace Dalvofen.Client.Views
                     orderNumber = Order
                 });
                 client.DefaultRequestHeaders.Add("authorization", "Bearer " + LoginService.Token);
-                var res =  await client.PostAsync("https://api.vendor-service.example/api/changeInfoes", new StringContent(content, Encoding.UTF8, "application/json"));
+                await client.PostAsync("https://api.vendor-service.example/api/changeInfoes", new StringContent(content, Encoding.UTF8, "application/json"));
             }
             catch (Exception ex)
             {

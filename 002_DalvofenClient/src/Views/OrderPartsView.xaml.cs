@@ -186,7 +186,6 @@ public class OrderPartsViewModel : ObservableRecipient
             MessageBoxEx.Show(Application.Current.Resources["LOGIN_CONNECT_ERROR"].ToString(), ShowType.Error);
             return;
         }
-        var str = JsonConvert.SerializeObject(Catlogs);
 
     }
 
@@ -212,7 +211,7 @@ public class OrderPartsViewModel : ObservableRecipient
             // Only picture and productModel are taken from each row's chosen Sellgood. Sellgood is
             // not set on the copies, so the catalogue entry itself is not posted. A row with no
             // Sellgood throws here and goes to the catch.
-            var accessory =
+            var accessories =
                 ErrorInfos
                     .ToList()
                     .Select(item => new Accessory
@@ -225,7 +224,7 @@ public class OrderPartsViewModel : ObservableRecipient
                     .ToList();
             // Added at this point so it applies only to the order POST below.
             client.DefaultRequestHeaders.Add("authorization", $"Bearer {CommonSerivces.LoginService.Token}");
-            var result = await (await client
+            await (await client
                       .PostAsJsonAsync("https://api.vendor.example/api/accessoryOrders",
                                        new AccessoryOrder
                                        {
@@ -242,7 +241,7 @@ public class OrderPartsViewModel : ObservableRecipient
                                            AddedBy = CommonSerivces.LoginService.UserData.name,
                                            Remarks = Remark,
                                            AccessoryOrderAddTime = DateTime.Now,
-                                           Accessories = accessory
+                                           Accessories = accessories
                                        })).EnsureSuccessStatusCode()
                       .Content.ReadAsStringAsync();
         }

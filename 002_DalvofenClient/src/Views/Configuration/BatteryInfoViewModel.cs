@@ -27,12 +27,12 @@ namespace Dalvofen.Client.Views.Configuration
                 App.Current?.Dispatcher?.Invoke(new Action(() =>
                 {
                     // Each value gets a unit suffix; for example 3700 becomes "3700 mV".
-                    Temp = info.电芯温度 + " " + "℃";
-                    Full_Capcity = info.充满容量 + ""+" mAh";
-                    RealTimeVoltage = info.电压 +" " +"mV";
-                    BatteryLevel = info.剩余电量 + " "+"%";
-                    AvageCurrent = info.平均电流 + " " + "mA";
-                    RemainingCapcity = info.剩余容量+" " + "mAh";
+                    Temp = info.电芯温度 + " ℃";
+                    Full_Capcity = info.充满容量 + " mAh";
+                    RealTimeVoltage = info.电压 + " mV";
+                    BatteryLevel = info.剩余电量 + " %";
+                    AvageCurrent = info.平均电流 + " mA";
+                    RemainingCapcity = info.剩余容量 + " mAh";
                 }));
             });
         }

@@ -22,9 +22,9 @@ namespace Dalvofen.Client.Views.Configuration
             {
                 // BootMode is shown zero-based and written back plus one. The other fields of the
                 // object keep the values from the last OnActive.
-                _MotorUserInfo.SetValue(MaxSpeed,BootMode+1,TirePerimeter,AdjustmentValueOfTire);
+                _MigicMotorInfo.SetValue(MaxSpeed,BootMode+1,TirePerimeter,AdjustmentValueOfTire);
                 Controls.MessageBoxEx.ShowAsync(App.Current.Resources["WRITING"].ToString());
-                var result =await serialPortService.Functions.SetMigicMCUserConfig(_MotorUserInfo);
+                var result =await serialPortService.Functions.SetMigicMCUserConfig(_MigicMotorInfo);
                 Controls.MessageBoxEx.CloseAll();
                 if (result)
                 {
@@ -34,10 +34,10 @@ namespace Dalvofen.Client.Views.Configuration
                 {
                     Controls.MessageBoxEx.Show("time out", ShowType.Error);
                 }
-            }, () => _MotorUserInfo != null);
+            }, () => _MigicMotorInfo != null);
         }
         public SerialPortService SerialPortService { get; }
-        private SerialPortServiceNameSpace.Models.MigicMotorInfo _MotorUserInfo;
+        private SerialPortServiceNameSpace.Models.MigicMotorInfo _MigicMotorInfo;
         string? _model;
         public string? Model { get => _model; set => SetProperty(ref _model, value); }
 
@@ -151,7 +151,7 @@ namespace Dalvofen.Client.Views.Configuration
                 Controls.MessageBoxEx.Show(App.Current.Resources["POWER_OFF_TIP"].ToString(), ShowType.Error);
                 return;
             }
-            _MotorUserInfo = info;
+            _MigicMotorInfo = info;
             WriteCommand.NotifyCanExecuteChanged();
             // Values read from the device also go through the clamping setters.
             MaxSpeed = info.助力最大限速;

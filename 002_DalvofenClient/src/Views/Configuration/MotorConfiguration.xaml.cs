@@ -23,12 +23,12 @@ namespace Dalvofen.Client.Views.Configuration
 
         private async void MotorConfiguration_Loaded(object sender, RoutedEventArgs e)
         {
-            var view = DataContext as MotorConfigurationViewModel;
-            view.FW = MotorInfo.FW;
-            view.SN = MotorInfo.SN;
-            view.CustomerID = MotorInfo.CustomerID;
-            view.Model = MotorInfo.Model;
-            await view.OnActive();
+            var viewModel = DataContext as MotorConfigurationViewModel;
+            viewModel.FW = MotorInfo.FW;
+            viewModel.SN = MotorInfo.SN;
+            viewModel.CustomerID = MotorInfo.CustomerID;
+            viewModel.Model = MotorInfo.Model;
+            await viewModel.OnActive();
         }
 
         private void Back_Click(object sender, RoutedEventArgs e)
