@@ -8,7 +8,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Dalvofen.Client.Controls;
 using SerialPortNameSpace.Models;
-using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Text.Json.Serialization;
